@@ -1,0 +1,10 @@
+namespace DevExtreme.Declarations {
+    /// <summary>
+    /// None is the default value.
+    /// </summary>
+    public enum ReplacementKind {
+        None,
+        Member,
+        Type
+    }
+}

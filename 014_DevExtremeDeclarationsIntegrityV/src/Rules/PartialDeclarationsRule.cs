@@ -1,0 +1,31 @@
+using System.Linq;
+using System.Text;
+using DevExtreme.Declarations.IntegrityValidator.IntegrityContainer;
+using DevExtreme.Infrastructure.Diagnostics;
+
+namespace DevExtreme.Declarations.IntegrityValidator.Rules {
+    /// <summary>
+    /// Reports a member declared in several source locations when at least one of them is a file
+    /// ending in "d.ts".
+    /// </summary>
+    internal class PartialDeclarationsRule {
+        private SourceProvider _sourceProvider;
+
+        public PartialDeclarationsRule(SourceProvider sourceProvider) { _sourceProvider = sourceProvider; }
+
+        public void Validate(HierarchicalMember member) {
+            // True only when no location path ends with "d.ts"; a null location list also gives
+            // true.
+            var isDefined = member.SourceLocations?.Any(l => l.FilePath.EndsWith("d.ts")) != true;
+
+            // A single location, or a null list, is never reported.
+            if (member.SourceLocations?.Count > 1 && !isDefined) {
+                var builder = new StringBuilder();
+                builder.AppendLine($"Partial declarations are not allowed: {member.GetFullName(".")}\n");
+                builder.AppendLine(_sourceProvider.GetSource(member.SourceLocations));
+
+                Log.Error(builder.ToString());
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Linq;
+using DevExtreme.Declarations.DataTypes;
+using DevExtreme.Infrastructure.Diagnostics;
+using DevExtreme.Infrastructure.Helpers;
+
+namespace DevExtreme.Declarations.IntegrityValidator.Rules {
+    /// <summary>
+    /// Checks parameter types of a member's function types for unknown types.
+    /// </summary>
+    internal class PromiseUnknownTypeParams {
+        public static void Validate(HierarchicalMember member) {
+            // Comparing with true turns a null Types list into no log.
+            if (!member.Types?.OfType<Function>().SelectMany(f => f.Params)
+                .SelectMany(t => t.Types).NoneOrNull(i => i.Type == DataTypeName.Unknown) == true)
+                Log.Error($"Functions have Promise of unknown type as params:\n{member.GetFullName(".")}. Try adding @docid tag to the type.");
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace DevExtreme.StrongMetaDataGenerator.Enums {
+    public interface IRenamer {
+        string Process(string enumName, string value);
+    }
+
+    public class Renamer : IRenamer {
+        private readonly IReadOnlyDictionary<string, Dictionary<string, string>> _renamaingGroups;
+
+        public Renamer(IReadOnlyDictionary<string, Dictionary<string, string>> renamaingGroups) {
+            _renamaingGroups = renamaingGroups;
+        }
+
+        /// <summary>
+        /// Every group whose key pattern matches the whole enum name applies, in dictionary order.
+        /// Replacements chain, and each key is a case-insensitive regex pattern rather than literal
+        /// text.
+        /// </summary>
+        public string Process(string enumName, string value) {
+            var replaced = value;
+
+            foreach (var renamingGroup in _renamaingGroups) {
+                if (Regex.IsMatch(enumName, "^" + renamingGroup.Key + "$")) {
+                    foreach (var renaming in renamingGroup.Value) {
+                        replaced = Regex.Replace(replaced, renaming.Key, renaming.Value, RegexOptions.IgnoreCase);
+                    }
+                }
+            }
+
+            return replaced;
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using DevExtreme.Declarations;
+
+namespace DevExtreme.StrongMetaDataGenerator {
+    /// <summary>
+    /// Maps declaration data types onto the primitive type names written into the metadata file;
+    /// several declaration types collapse onto one primitive.
+    /// </summary>
+    class PrimitiveTypes {
+        public const string NULL    = "null";
+        public const string ANY     = "any";
+        public const string BOOL    = "bool";
+        public const string DATE    = "date";
+        public const string DOUBLE  = "double";
+        public const string GETTER  = "getter";
+        public const string INT     = "int32";
+        public const string JQUERY  = "jquery";
+        public const string REGEX   = "RegExp";
+        public const string STRING  = "string";
+        public const string WINDOW  = "window";
+
+        /// <summary>
+        /// Returns null for any data type not listed, so callers must treat null as "no primitive
+        /// mapping" rather than as the NULL constant.
+        /// </summary>
+        public static string Resolve(DataType dataType) {
+            switch(dataType.Type) {
+                case DataTypeName.STRING:
+                    return STRING;
+                case DataTypeName.ELEMENTS:
+                case DataTypeName.JQUERY:
+                    return JQUERY;
+                case DataTypeName.WINDOW:
+                    return WINDOW;
+                case DataTypeName.DATE:
+                    return DATE;
+                case DataTypeName.NUMBER:
+                    return DOUBLE;
+                case DataTypeName.BOOLEAN:
+                // Style and CSS object types are emitted as bool, not as an object type.
+                case DataTypeName.STYLE:
+                case DataTypeName.CSS_OBJECT:
+                    return BOOL;
+                case DataTypeName.GETTER:
+                    return GETTER;
+                case DataTypeName.REGEXP:
+                    return REGEX;
+                // Composite and function-capable types carry no single primitive shape, so they
+                // are emitted as any.
+                case DataTypeName.UNION:
+                case DataTypeName.ARRAY:
+                case DataTypeName.STRING_OR_FUNCTION:
+                case DataTypeName.OBJECT:
+                    return ANY;
+                case DataTypeName.UNDEFINED:
+                    return NULL;
+            }
+
+            return null;
+        }
+    }
+}

@@ -35,8 +35,31 @@ namespace DevExtreme.Topics.Generator
             _knownExtraMembers.Add(extraMember.DocID, (member as HierarchicalMember).BaseMembers
                 .Select(m => _eventNameRegex.Replace(m.DocID, "${componentname}.${optionname}")).ToList());
 
-            MemberNameProvider.BuildRegName(extraMember.DocID, extraMember.Name);
+            MemberNameProvider.BuildRegName(extraMember.DocID, extraMember.Name, extraMember.MemberType);
             _extraMembers.Add(extraMember);
+        }
+
+        /// <summary>
+        /// The event an action option raises: same types, description and deprecation as the
+        /// option, placed among the events of its component.
+        /// </summary>
+        private static HierarchicalMember CloneEventMember(Member member, PartedString docId, string name)
+        {
+            var eventMember = new HierarchicalMember {
+                DocID = docId,
+                Name = name,
+                InternalName = name,
+                MemberType = member.MemberType,
+                Types = member.Types,
+                Description = member.Description,
+                DeprecationNote = member.DeprecationNote,
+                SourceLocations = member.SourceLocations,
+                ModuleName = member.ModuleName
+            };
+            eventMember.DocExt().IsEvent = true;
+            eventMember.DocExt().RelatedEventID = member.DocID;
+            eventMember.DocExt().CopyAttrsFrom(member);
+            return eventMember;
         }
 
         /// <summary>

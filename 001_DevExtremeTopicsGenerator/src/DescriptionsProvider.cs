@@ -85,7 +85,7 @@ namespace DevExtreme.Topics.Generator {
                 attrs.Add("shortDescription", resolvedTopicAttributes["shortDescription"]);
 
             // A member replaced by an option gets a note even when it is not marked deprecated.
-            if(member.IsDeprecated || member.DocAttributes.ReplacementKind == ReplacementKind.Option) {
+            if(member.IsDeprecated || member.DocAttributes.ReplacementKind == ReplacementKind.Member) {
                 attrs.Add("depNote", member.GetActual(GetFormattedDeprecationNote));
             }
 
@@ -102,7 +102,7 @@ namespace DevExtreme.Topics.Generator {
                 return null;
 
             string replacementMemberName;
-            if (member.DocAttributes.ReplacementKind == ReplacementKind.Option)
+            if (member.DocAttributes.ReplacementKind == ReplacementKind.Member)
             {
                 // Example: "a/b/dxChart.commonSeriesSettings" gives "commonSeriesSettings".
                 var lastComponent = member.DocAttributes.ReplacementID.Split('/').Last().Split('.').Last();
@@ -158,13 +158,13 @@ namespace DevExtreme.Topics.Generator {
         {
             switch (type)
             {
-                case MemberType.Option:
+                case MemberType.Property:
                     return "option";
                 case MemberType.Method:
                     return "method";
                 case MemberType.Enum:
                     return "enum";
-                case MemberType.Type:
+                case MemberType.TypeDef:
                     return "type";
                 default:
                     return null;

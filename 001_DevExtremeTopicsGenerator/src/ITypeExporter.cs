@@ -11,6 +11,8 @@ namespace DevExtreme.Topics.Generator {
 
         IEnumerable<string> GetEnumValues(EnumMember enumMember);
 
+        string GetDefaultValue(HierarchicalMember member);
+
     }
 
 }

@@ -51,6 +51,10 @@ namespace DevExtreme.Topics.Generator {
         public string RelatedEventID { get; set; }
         public bool IsDefaultValueMember { get; set; }
         public bool IsEvent { get; set; }
+        /// <summary>
+        /// The default value written in the member's topic, null when the topic has none.
+        /// </summary>
+        public string DefaultValue => _attrs.GetValueOrDefault("defaultValue");
 
         /// <summary>
         /// Only the replacement kind and ID are copied, and they replace the target's existing

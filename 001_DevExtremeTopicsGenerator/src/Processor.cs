@@ -2,7 +2,6 @@ using DevExtreme.Declarations;
 using DevExtreme.Declarations.MetaDataModel;
 using DevExtreme.Infrastructure;
 using DevExtreme.Infrastructure.Diagnostics;
-using DevExtreme.Infrastructure.Extension;
 using DevExtreme.Infrastructure.Helpers;
 using DevExtreme.Topics.Generator.Export;
 using DevExtreme.Topics.Generator.PathResolution;

@@ -113,11 +113,11 @@ namespace DevExtreme.Topics.Generator {
 		internal readonly string ApiReferenceDir;
 		internal readonly string DeclarationsPath;
 		ProgramConfig(Args args) {
-			DocsPath = args.DocsPath(assert: true);
-			ApiReferenceDir = args.ApiReferenceDir(assert: true);
+			DocsPath = args.DocsPath(required: true);
+			ApiReferenceDir = args.ApiReferenceDir(required: true);
 			DescriptionsFile = args.DescriptionsFile;
             // The declarations path is not asserted, unlike the docs and API reference paths.
-            DeclarationsPath = args.DeclarationsFilePath(assert: false);
+            DeclarationsPath = args.DeclarationsFilePath(required: false);
 		}
 
 		public static ProgramConfig Create(Workspace workspace) {

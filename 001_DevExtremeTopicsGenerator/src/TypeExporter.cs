@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using DevExtreme.Declarations;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Declarations.Helpers;
 
 namespace DevExtreme.Topics.Generator {
@@ -45,7 +45,21 @@ namespace DevExtreme.Topics.Generator {
 
         public IEnumerable<string> GetEnumValues(EnumMember enumMember) {
             // Enum values are formatted with single quotes.
-            return enumMember.EnumItems.Select(i => ExportHelper.FormatEnumValue(i.Value, enumMember.EnumDataType, '\''));
+            return enumMember.EnumItems.Select(i => Declarations.Helpers.ExportHelper.FormatEnumValue(i.Value, enumMember.EnumDataType, '\''));
+        }
+
+        /// <summary>
+        /// The scalar default the member has or inherits, null when there is none. A bare value of
+        /// a string enum gets the quotes its enum values are written with.
+        /// </summary>
+        public string GetDefaultValue(HierarchicalMember member) {
+            if(!(member.ActualDefault is DefaultValue.Scalar scalar) || string.IsNullOrEmpty(scalar.Value))
+                return null;
+
+            if(member.ActualTypes?.SingleOrDefault() is MemberRef { Member: EnumMember enumMember } && !scalar.Value.StartsWith("'"))
+                return Declarations.Helpers.ExportHelper.FormatEnumValue(scalar.Value, enumMember.EnumDataType, '\'');
+
+            return scalar.Value;
         }
     }
 }

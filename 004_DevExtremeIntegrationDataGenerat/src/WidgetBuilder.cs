@@ -55,10 +55,10 @@ namespace DevExtreme.IntegrationDataGenerator {
                 Options = props,
                 ComplexOptions = complexOptions.ToSerializableArray(p => p.Name),
                 Templates = templates,
-                IsEditor = widgetMember.Flags.HasFlag(Flags.Editor),
-                IsExtension = widgetMember.Flags.HasFlag(Flags.Extension),
+                IsEditor = widgetMember.Flags.HasFlag(Flags.IsEditor),
+                IsExtension = widgetMember.Flags.HasFlag(Flags.IsExtensionComponent),
                 Nesteds = nesteds.ToSerializableArray(n => n.ComponentName),
-                HasTranscludedContent = widgetMember.Flags.HasFlag(Flags.Transcludes),
+                HasTranscludedContent = widgetMember.Flags.HasFlag(Flags.HasTranscludedContent),
                 Reexports = reexports.Length == 0 ? null : reexports
             };
         }

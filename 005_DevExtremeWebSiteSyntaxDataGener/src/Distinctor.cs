@@ -3,7 +3,7 @@ using DevExtreme.IntegrationDataGenerator.Export;
 using DevExtreme.IntegrationDataGenerator.Model.Types;
 using System;
 using System.Linq;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 
 namespace DevExtreme.WebSite.SyntaxDataGenerator {
     /// <summary>
@@ -74,7 +74,7 @@ namespace DevExtreme.WebSite.SyntaxDataGenerator {
 
         static bool IsArrayOfObjects(DataType type) {
             if(type is Declarations.DataTypes.Array arrayType) {
-                return arrayType.ItemTypes.Any(i => i.Type == DataTypeName.PlainObject || i.Type == DataTypeName.CustomObject);
+                return arrayType.ItemTypes.Any(i => i.Type == DataTypeName.Object || i.Type == DataTypeName.MemberRef);
             }
             return false;
         }

@@ -5,8 +5,7 @@ using System.Linq;
 using DevExtreme.Infrastructure.Helpers;
 using DevExtreme.WebSite.SyntaxDataGenerator.DataModel;
 using DataType = DevExtreme.Declarations.DataType;
-using Object = DevExtreme.Declarations.DataTypes.Object;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 
 namespace DevExtreme.WebSite.SyntaxDataGenerator {
     public class Generator {
@@ -24,7 +23,7 @@ namespace DevExtreme.WebSite.SyntaxDataGenerator {
         }
 
         IList<HierarchicalMember> GetProps(HierarchicalMember member) {
-            return member.GetAllProps(true).Concat(member.InheritedMembers).Where(o => o.MemberType == MemberType.Member || o.MemberType == MemberType.Option).ToList();
+            return member.GetAllProps(true).Concat(member.InheritedMembers).Where(o => o.MemberType == MemberType.Property).ToList();
         }
 
         IList<HierarchicalMember> GetRefs(HierarchicalMember member) {

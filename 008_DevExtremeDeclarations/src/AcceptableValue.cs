@@ -3,7 +3,7 @@ namespace DevExtreme.Declarations {
     /// Pairs an allowed literal value with a flag telling whether that value is deprecated.
     /// </summary>
     public struct AcceptableValue {
-        public AcceptableValue(string value, bool isDeprecated) { 
+        public AcceptableValue(string value, bool isDeprecated = false) { 
             this.Value = value;
             this.IsDeprecated = isDeprecated;
         }

@@ -51,6 +51,36 @@ namespace DevExtreme.Declarations {
         SelectExpression,
         FilterExpression,
         SortExpression,
-        GroupExpression
+        GroupExpression,
+        /// <summary>
+        /// Names the generators map on their own; no built-in instance stands for them.
+        /// </summary>
+        Selector,
+        EventNamespace,
+        Buttons,
+        PlainEventString,
+        Dictionary,
+        Locale,
+        DevExpressValidationEngineStatic,
+        Moment,
+        JQuerySelector,
+        Predicate,
+        ButtonItem,
+        Collection,
+        ColumnHeaderFilter,
+        Statecollection,
+        ToolbarItem,
+        GridColumn,
+        TabPanelItem,
+        HammerManager,
+        HammerInstance,
+        HammerTap,
+        HighlightPalette,
+        HighlightPaletteFunction,
+        Palette,
+        Style,
+        CssObject,
+        Union,
+        StringOrFunction
     }
 }

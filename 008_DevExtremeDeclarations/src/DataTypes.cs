@@ -383,7 +383,7 @@ namespace DevExtreme.Declarations {
         /// marked as array types. References inside promises, functions or nested arrays are not
         /// found.
         /// </summary>
-        public static IEnumerable<(HierarchicalMember member, bool isArrayType)> FindAllMemberRefs(IEnumerable<DataType> types) {
+        public static IEnumerable<(HierarchicalMember member, bool isArrayType)> FindAllMemberRefs(this IEnumerable<DataType> types) {
             if (types == null)
                 yield break;
             foreach (var t in types) {

@@ -112,11 +112,7 @@ namespace DevExtreme.Declarations {
         public IReadOnlyCollection<string> ActualFiredEvents => GetActual(m => m.FiredEvents);
         public IReadOnlyCollection<DataType> ActualReturnTypes => GetActual(m => m.ReturnTypes);
         public IReadOnlyCollection<DataType> ActualTypes => GetActual(m => m.Types);
-        /// <summary>
-        /// Requires Flags to equal IsWrappable exactly, so a member with extra flags set does not
-        /// count.
-        /// </summary>
-        public bool IsWrappable => !IsHidden && GetBaseMembersAndSelf().Any(m => m.Flags == Flags.IsWrappable);
+        public bool IsWrappable => !IsHidden && GetBaseMembersAndSelf().Any(m => m.Flags.HasFlag(Flags.IsWrappable));
 
         /// <summary>
         /// Depth-first through bases in the order they were added; the first non-null value wins,

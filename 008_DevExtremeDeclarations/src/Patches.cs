@@ -17,11 +17,11 @@ namespace DevExtreme.Declarations {
         /// <summary>
         /// Only root members can be options members.
         /// </summary>
-        public static bool IsOptionsMember(HierarchicalMember member) {
+        public static bool IsOptionsMember(this HierarchicalMember member) {
             return member.Owner == null
                 && _optionsMemberRegex.IsMatch(member.InternalName);
         }
-        public static string FormatOptionsNamePart(string name) {
+        public static string FormatOptionsNamePart(this string name) {
             if(string.IsNullOrEmpty(name))
                 return null;
             // Inserts a part before "Options", e.g. "ButtonOptions.text" becomes

@@ -55,7 +55,7 @@ namespace DevExtreme.Declarations.Discoverer {
         public LoadResult Load(IReadOnlyCollection<MemberMeta> rawMembersMeta, IReadOnlyDictionary<string, TypeMeta> types) {
             // The enum query is deferred and only runs when enums are registered, after options
             // linking.
-            var enums = types.Where(pair => pair.Value.Kind == MetaKind.enum_)
+            var enums = types.Where(pair => pair.Value.Kind == MetaKind.Enum)
                 .Select(pair => ParseEnumMember(pair.Key, pair.Value));
             
             var members = new PostParsingProcessor().Process(rawMembersMeta).ToArray();

@@ -12,11 +12,12 @@ namespace DevExtreme.Descriptions.Injector {
 
         ProgramConfig(Args args) {
             DescriptionsPath = args.DescriptionsFilePath();
-            TargetFilePath = args.TargetPath();
-            ScriptsPath = args.JsScripts();
-            SearchPattern = args.SearchPattern();
+            // The target file is needed only in single-file mode, that is, without a scripts path.
+            ScriptsPath = args.JsScripts(false);
+            TargetFilePath = args.TargetPath(ScriptsPath == null);
+            SearchPattern = args.SearchPattern(false);
             // Without an explicit output path the target file is overwritten in place.
-            OutputFilePath = args.OutputFilePath() ?? TargetFilePath;
+            OutputFilePath = args.OutputFilePath(false) ?? TargetFilePath;
             Exclude = args.Exclude();
         }
 

@@ -52,11 +52,11 @@ namespace DevExtreme.NgSmdGenerator {
                     return new OptionsOwner(m) {
                          DocID = m.GetFullName("."),
                          isDepricated = m.IsDeprecated,
-                         IsTranscludedContent = m.Flags.HasFlag(Flags.TranscludedContent),
-                         IsExtensionComponent = m.Flags.HasFlag(Flags.ExtensionComponent),
+                         IsTranscludedContent = m.Flags.HasFlag(Flags.HasTranscludedContent),
+                         IsExtensionComponent = m.Flags.HasFlag(Flags.IsExtensionComponent),
                          OptionsTypeParams = optionsTypeParams,
                          Module = m.ModuleName,
-                         IsEditor = m.Flags.HasFlag(Flags.Editor),
+                         IsEditor = m.Flags.HasFlag(Flags.IsEditor),
                          Options = ToSerializable(m, typesBuilder)
                     };
                });
@@ -116,7 +116,7 @@ namespace DevExtreme.NgSmdGenerator {
           private static Dictionary<String, Option> ToSerializable(HierarchicalMember member, StrongType.Builder typesBuilder, String name = null) {
                var options = member.GetAllProps(true)
                     .Where(m => !string.IsNullOrEmpty(m.Name) && !m.IsHidden)
-                    .Where(m => m.MemberType == MemberType.Primitive || m.MemberType == MemberType.ComplexType)
+                    .Where(m => m.MemberType == MemberType.Property)
                     .Where(m => !Rules.UselessOptions.Contains(m.InternalName))
                     .OrderBy(m => m.Name, StringComparer.OrdinalIgnoreCase)
                     .ToDictionary(m => m.Name, m => {

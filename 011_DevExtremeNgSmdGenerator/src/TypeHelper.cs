@@ -159,7 +159,7 @@ namespace DevExtreme.NgSmdGenerator {
 				case DataTypeName.Element:
 					return "Element";
 
-				case DataTypeName.JQuery:
+				case DataTypeName.jQuery:
 					return "jquery";
 
 				case DataTypeName.Window:
@@ -168,7 +168,7 @@ namespace DevExtreme.NgSmdGenerator {
 				case DataTypeName.Date:
 					return "date";
 
-				case DataTypeName.Double:
+				case DataTypeName.Number:
 					return "double";
 
                 case DataTypeName.Boolean:
@@ -188,7 +188,7 @@ namespace DevExtreme.NgSmdGenerator {
 
                 case DataTypeName.Object:
                 case DataTypeName.Any:
-                case DataTypeName.ObjectLiteral:
+                case DataTypeName.InlineObject:
                     return "any";
 
                 case DataTypeName.Null:

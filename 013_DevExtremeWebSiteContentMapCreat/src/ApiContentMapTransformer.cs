@@ -109,7 +109,7 @@ namespace DevExtreme.WebSite.ContentMapCreator
 			returnedContentMapItem.Children = rawItem.Children
 				.Select(r => Transform((ApiContentMapItem)r, returnedContentMapItem, inheritor))
 				.Where(r => r != null)
-				.ToList();
+				.ToList<IContentMapItem>();
 
 			foreach (var inheritedItem in GetInheritedItems(rawItem))
 			{

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 
 namespace DevExtreme.Declarations.IntegrityValidator {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DevExtreme.Infrastructure.Diagnostics;
 using System.Linq;
 using DevExtreme.Infrastructure;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Declarations.IntegrityValidator.Rules;
 
 namespace DevExtreme.Declarations.IntegrityValidator {

@@ -25,34 +25,34 @@ namespace DevExtreme.StrongMetaDataGenerator {
         /// </summary>
         public static string Resolve(DataType dataType) {
             switch(dataType.Type) {
-                case DataTypeName.STRING:
+                case DataTypeName.String:
                     return STRING;
-                case DataTypeName.ELEMENTS:
-                case DataTypeName.JQUERY:
+                case DataTypeName.Element:
+                case DataTypeName.jQuery:
                     return JQUERY;
-                case DataTypeName.WINDOW:
+                case DataTypeName.Window:
                     return WINDOW;
-                case DataTypeName.DATE:
+                case DataTypeName.Date:
                     return DATE;
-                case DataTypeName.NUMBER:
+                case DataTypeName.Number:
                     return DOUBLE;
-                case DataTypeName.BOOLEAN:
+                case DataTypeName.Boolean:
                 // Style and CSS object types are emitted as bool, not as an object type.
-                case DataTypeName.STYLE:
-                case DataTypeName.CSS_OBJECT:
+                case DataTypeName.Style:
+                case DataTypeName.CssObject:
                     return BOOL;
-                case DataTypeName.GETTER:
+                case DataTypeName.Getter:
                     return GETTER;
-                case DataTypeName.REGEXP:
+                case DataTypeName.RegExp:
                     return REGEX;
                 // Composite and function-capable types carry no single primitive shape, so they
                 // are emitted as any.
-                case DataTypeName.UNION:
-                case DataTypeName.ARRAY:
-                case DataTypeName.STRING_OR_FUNCTION:
-                case DataTypeName.OBJECT:
+                case DataTypeName.Union:
+                case DataTypeName.Array:
+                case DataTypeName.StringOrFunction:
+                case DataTypeName.Object:
                     return ANY;
-                case DataTypeName.UNDEFINED:
+                case DataTypeName.Undefined:
                     return NULL;
             }
 

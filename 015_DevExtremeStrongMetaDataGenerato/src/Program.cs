@@ -9,13 +9,11 @@ using DevExtreme.Infrastructure;
 using DevExtreme.Infrastructure.Cli;
 using DevExtreme.Infrastructure.Diagnostics;
 using DevExtreme.Infrastructure.Helpers;
-using DevExtreme.Infrastructure.IO;
 using DevExtreme.SmdCommon;
 using DevExtreme.SmdCommon.Normalization;
 using DevExtreme.StrongMetaDataGenerator.Enums;
 using DevExtreme.StrongMetaDataGenerator.Model;
 using Newtonsoft.Json;
-using static DevExtreme.Declarations.DataTypeName;
 using DevExtremeDeclarations = DevExtreme.Declarations;
 
 namespace DevExtreme.StrongMetaDataGenerator {
@@ -68,9 +66,9 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 m => m.Name,
                 m => new Container {
                     DocID = m.GetFullName(),
-                    IsTranscludedContent = m.Flags.HasFlag(Flags.Nested),
-                    IsExtensionComponent = m.Flags.HasFlag(Flags.ExtensionComponent),
-                    IsEditor = m.Flags.HasFlag(Flags.Editor),
+                    IsTranscludedContent = m.Flags.HasFlag(Flags.HasTranscludedContent),
+                    IsExtensionComponent = m.Flags.HasFlag(Flags.IsExtensionComponent),
+                    IsEditor = m.Flags.HasFlag(Flags.IsEditor),
                     Options = widgetExporter.ExportOptions(m.GetAllProps(true), m.GetFullName()),
                     ReplacementID = m.DocAttributes.ReplacementID
                 });

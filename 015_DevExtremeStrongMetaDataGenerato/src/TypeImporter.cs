@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using DevExtreme.SmdCommon;
 using DevExtreme.Declarations;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Infrastructure.Helpers;
 using DevExtreme.StrongMetaDataGenerator.Enums;
 using DevExtreme.StrongMetaDataGenerator.Model;
@@ -368,7 +368,7 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 types.Remove(anyCollectionType);
                 foreach (var type in types.Where(t => !t.IsCollection).ToArray()) {
                     types.Remove(type);
-                    types.Add(new TypeInfo(type.Name, type.IsComplex, declaredAsCollection: true, type.IsEnum));
+                    types.Add(new TypeInfo(type.Name, type.IsComplex, isCollection: true, type.IsEnum));
                 }
             }
         }

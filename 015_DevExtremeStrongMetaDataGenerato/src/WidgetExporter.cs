@@ -23,7 +23,7 @@ namespace DevExtreme.StrongMetaDataGenerator {
         public Dictionary<string, OptionInfo> ExportOptions(IEnumerable<HierarchicalMember> propMembers, string ownerFullName) {
             var options = propMembers
                 .Where(m => !string.IsNullOrEmpty(m.Name) && !m.IsHidden)
-                .Where(m => m.MemberType == MemberType.Property || m.MemberType == MemberType.None)
+                .Where(m => m.MemberType == MemberType.Property || m.MemberType == MemberType.Unknown)
                 .Where(m => !uselessOptions.Contains(m.InternalName))
                 .OrderBy(m => m.Name, StringComparer.OrdinalIgnoreCase)
                 .ToDictionary(

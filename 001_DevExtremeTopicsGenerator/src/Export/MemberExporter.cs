@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.IO.Abstractions;
 using DevExtreme.Declarations;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Infrastructure.Helpers;
 
 namespace DevExtreme.Topics.Generator.Export {
@@ -124,7 +124,7 @@ namespace DevExtreme.Topics.Generator.Export {
         IEnumerable<ParamInfo> EnumerateTypeAttrs(HierarchicalMember member, MemberDocExtension docExt) {
             // An inline-registered type is swapped for Object in the type list and reported
             // separately as the parent whose path becomes the "inherits" attribute.
-            var (types, parent) = ExtractTypeAsParent(member.DataTypes);
+            var (types, parent) = ExtractTypeAsParent(member.Types ?? new DataType[0]);
             var typeCodes = FormatFunctionParamFieldTypes(types).ToArray();
             var customDefaults = CreateDefaultsString(member.Default, member.ConditionalDefaults);
             if (typeCodes.Length > 0) {
@@ -144,8 +144,8 @@ namespace DevExtreme.Topics.Generator.Export {
 
                 // Accepted values combine the values of referenced enums and the boolean literals
                 // of any Boolean type.
-                var acceptableValues = types.OfType<MemberRef>().Where(t => t.Member is EnumMember).SelectMany(t => _typeExporter.GetAcceptedValues(t.Member))
-                                 .Concat(types.OfType<SimpleDataType>().Where(t => t.Type == DataTypeName.Boolean).Select(t => t.ToString()))
+                var acceptableValues = types.OfType<MemberRef>().Where(t => t.Member is EnumMember).SelectMany(t => _typeExporter.GetEnumValues((EnumMember)t.Member))
+                                 .Concat(types.Where(t => t.Type == DataTypeName.Boolean).SelectMany(t => new[] { DataTypes.True.Stringify(), DataTypes.False.Stringify() }))
                                  .ToArray();
                 if (acceptableValues.Length > 0) {
                     yield return new ParamInfo(ATTR_ACCEPTABLE_VALUES, string.Join(", ", acceptableValues));
@@ -245,7 +245,7 @@ namespace DevExtreme.Topics.Generator.Export {
 
             // The "dep" attribute is used only for a member-reference replacement whose ID
             // resolves to a member short name; every other case falls back to the note.
-            if (member.DocAttributes.ReplacementKind != ReplacementKind.MemberReference) return ExportAsDeprecationNote();
+            if (member.DocAttributes.ReplacementKind != ReplacementKind.Member) return ExportAsDeprecationNote();
 
             var replacementFullName = member.DocAttributes.ReplacementID;
             if (string.IsNullOrEmpty(replacementFullName)) return ExportAsDeprecationNote();

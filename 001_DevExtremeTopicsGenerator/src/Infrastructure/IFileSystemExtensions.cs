@@ -13,7 +13,7 @@ namespace DevExtreme.Topics.Generator.Infrastructure
         
         public static void EnsureDir(this IFileSystem io, string dirPath)
         {
-            var dir = io.DirectoryInfo.FromDirectoryName(dirPath);
+            var dir = io.DirectoryInfo.New(dirPath);
             // Creation is skipped when the directory already exists.
             if (!dir.Exists)
             {

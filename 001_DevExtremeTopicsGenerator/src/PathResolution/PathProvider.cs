@@ -69,14 +69,14 @@ namespace DevExtreme.Topics.Generator.PathResolution
                     // A member's siblings live next to the owner's file, so the owner's directory
                     // is scanned for an existing "2 Fields" folder.
                     var ownerPath = Path.GetDirectoryName(_paths[member.Owner.GetFullName(".")]);
-                    var fileSystemEntries = fs.DirectoryInfo.FromDirectoryName(ownerPath)
+                    var fileSystemEntries = fs.DirectoryInfo.New(ownerPath)
                         .EnumerateDirectories()
                         .Select(d => d.Name)
                         .ToHashSet();
 
                     // Only fields are placed here; other members are left for
                     // GenerateMissingPaths.
-                    if (fileSystemEntries.Contains("2 Fields") && member.MemberType == MemberType.Field)
+                    if (fileSystemEntries.Contains("2 Fields") && member.MemberType == MemberType.Property)
                     {
                         _paths[member.GetFullName(".")] = Path.Combine(ownerPath, "2 Fields", GetFileName(member));
                     }
@@ -142,7 +142,7 @@ namespace DevExtreme.Topics.Generator.PathResolution
                 GeneratePath(member.Owner);
             }
 
-            if (IsOptionsMember(member))
+            if (Declarations.Patches.IsOptionsMember(member))
             {
                 // Options members share their owning widget's path instead of getting a file of
                 // their own.
@@ -184,7 +184,7 @@ namespace DevExtreme.Topics.Generator.PathResolution
             }
             // Members of an options owner always go to "1 Configuration", before the method and
             // event checks.
-            if (IsOptionsMember(member.Owner))
+            if (Declarations.Patches.IsOptionsMember(member.Owner))
             {
                 return "1 Configuration";
             }

@@ -50,7 +50,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export
             return member.GetAllProps(true)
                 .Where(m => !Config.IgnoredOptions.Contains(m.InternalName))
                 .Where(o => !o.IsHidden)
-                .Where(o => o.MemberType == MemberType.Array || o.MemberType == MemberType.Object);
+                .Where(o => o.MemberType == MemberType.Property);
         }
 
         public static string[] GetFiredEvents(IReadOnlyCollection<string> firedEvents)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DevExtreme.Declarations;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Declarations.Helpers;
 using DevExtreme.Infrastructure;
 using DevExtreme.Infrastructure.Helpers;
@@ -154,7 +154,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export
                     return new TypeDescr(nameof(Object));
                 case DataTypeName.Undefined:
                 case DataTypeName.Date:
-                case DataTypeName.Function_:
+                case DataTypeName.Getter:
                 case DataTypeName.This:
                 case DataTypeName.Moment:
                 case DataTypeName.JQuerySelector:

@@ -1,7 +1,7 @@
 using System.Linq;
 using DevExtreme.Declarations;
 using DevExtreme.Declarations.Discoverer.Referencing;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 
 namespace DevExtreme.IntegrationDataGenerator.Patches {
     public class WidgetRefsPatch {

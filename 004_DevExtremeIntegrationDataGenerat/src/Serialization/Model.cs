@@ -12,6 +12,13 @@ namespace DevExtreme.IntegrationDataGenerator.Serialization {
     }
 
     /// <summary>
+    /// One export of a module. Only the export names, the keys of a module's object, are read, so
+    /// an export's own properties are not kept.
+    /// </summary>
+    public struct MemberData {
+    }
+
+    /// <summary>
     /// Reads JSON shaped as an object with a "Modules" property and returns only that module map.
     /// </summary>
     public class ModuleMetaSerializer {

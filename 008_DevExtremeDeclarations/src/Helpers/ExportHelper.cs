@@ -5,12 +5,12 @@ using System.Linq;
 namespace DevExtreme.Declarations.Helpers {
     using MetaDataModel;
 
-    public class ExportHelper {
+    public static class ExportHelper {
         /// <summary>
         /// Only string-typed values are quoted, e.g. val "auto" with quote ' becomes 'auto';
         /// numbers stay as they are.
         /// </summary>
-        public static string FormatEnumValue(string val, DataType dataType, char quoteChar) {
+        public static string FormatEnumValue(this string val, DataType dataType, char quoteChar) {
             if(dataType.Type != DataTypeName.String) {
                 return val;
             }
@@ -20,7 +20,7 @@ namespace DevExtreme.Declarations.Helpers {
         /// <summary>
         /// A null input is returned as null.
         /// </summary>
-        public static IEnumerable<DataType> RemoveTemplateFunctions(IEnumerable<DataType> types) {
+        public static IEnumerable<DataType> RemoveTemplateFunctions(this IEnumerable<DataType> types) {
             if(types == null) {
                 return types;
             }
@@ -33,7 +33,7 @@ namespace DevExtreme.Declarations.Helpers {
                 : types;
         }
 
-        public static IEnumerable<string> GetTypeParamsForIntegration(TypeMeta type) {
+        public static IEnumerable<string> GetTypeParamsForIntegration(this TypeMeta type) {
             // Null means there are no parameter names to emit.
             if(type.TypeParams == null || type.TypeParams.Count == 0) {
                 return null;

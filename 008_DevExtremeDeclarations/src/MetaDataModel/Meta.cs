@@ -24,7 +24,7 @@ namespace DevExtreme.Declarations.MetaDataModel {
         public readonly string ValueType;
         public readonly string[] Values;
 
-        public MemberMeta(MultiValueDictionary tags, FileLocation sourceLocation, string fileNamespace, bool? isOptional, TsType? type, string optionsType, MetaKind kind, string valueType, string[] values) {
+        public MemberMeta(MultiValueDictionary tags, FileLocation sourceLocation, string fileNamespace, bool? isOptional = null, TsType? type = null, string optionsType = null, MetaKind kind = MetaKind.Object, string valueType = null, string[] values = null) {
             Tags = tags;
             SourceLocation = sourceLocation;
             FileNamespace = fileNamespace;

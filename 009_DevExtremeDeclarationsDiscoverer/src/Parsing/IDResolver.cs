@@ -10,19 +10,20 @@ namespace DevExtreme.Declarations.Discoverer.Parsing
 
         private static readonly Dictionary<string, MemberType> TypesByAttrName = new Dictionary<string, MemberType>
         {
-            ["const"] = MemberType.Const
+            ["const"] = MemberType.Constant
         };
 
         /// <summary>
-        /// Members declared with "const" become MemberType.Const; those declared with "docid"
-        /// default to Property. The ID is split on dots into parts.
+        /// Members declared with "const" become MemberType.Constant; those declared with "docid"
+        /// stay Unknown, so their type is guessed from the ID and name. The ID is split on dots into
+        /// parts.
         /// </summary>
         public (PartedString, MemberType) Resolve(MultiValueDictionary attrs)
         {
             var docIDAttrName = GetDocIDAttrName(attrs);
             return (
                 new PartedString(attrs.GetValueOrDefault(docIDAttrName), '.'),
-                TypesByAttrName.GetValueOrDefault(docIDAttrName, MemberType.Property)
+                TypesByAttrName.GetValueOrDefault(docIDAttrName, MemberType.Unknown)
             );
         }
 

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO.Abstractions;
 using System.Linq;
 using System.Text.RegularExpressions;
-using DevExtreme.Declarations.DataTypes;
-using DevExtreme.Declarations.Discoverer.Loading;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Infrastructure;
 using DevExtreme.Infrastructure.Helpers;
 
@@ -34,12 +33,12 @@ namespace DevExtreme.Declarations.Discoverer.Parsing
             // name with a parenthesis is a method before the part count is considered.
             if (nameParts[0].EndsWith("Options", StringComparison.OrdinalIgnoreCase))
             {
-                return MemberType.Option;
+                return MemberType.Property;
             }
 
             if (nameParts[nameParts.Count - 1] == "ctor")
             {
-                return MemberType.Type;
+                return MemberType.Constructor;
             }
 
             if (HasMethodName(publicName))
@@ -51,7 +50,7 @@ namespace DevExtreme.Declarations.Discoverer.Parsing
             // only two-part "methods" names reach the next check.
             if (nameParts.Count > 2)
             {
-                return MemberType.SubOption;
+                return MemberType.Property;
             }
 
             if (nameParts[0].EndsWith("methods", StringComparison.OrdinalIgnoreCase))
@@ -59,7 +58,7 @@ namespace DevExtreme.Declarations.Discoverer.Parsing
                 return MemberType.Method;
             }
 
-            return MemberType.SubOption;
+            return MemberType.Property;
         }
 
         public HierarchicalMember ParseTypeDef(MultiValueDictionary attrs)

@@ -1,6 +1,5 @@
 using System.Linq;
-using DevExtreme.Declarations.DataTypes;
-using DevExtreme.Declarations.Discoverer.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Infrastructure;
 using DevExtreme.Infrastructure.Helpers;
 

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using DevExtreme.Declarations.RawModel;
 using Newtonsoft.Json;
-using DevExtreme.Declarations.Discoverer.DataTypes;
 using DevExtreme.Infrastructure;
 using DevExtreme.Infrastructure.Diagnostics;
-using DevExtreme.Infrastructure.Extensions;
 using DevExtreme.Infrastructure.Helpers;
-using static DevExtreme.Infrastructure.Exceptions.ExceptionUtils;
 
 namespace DevExtreme.Declarations.Discoverer.Parsing {
     /// <summary>
@@ -137,7 +133,7 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
             }
 
             if (attrs.ContainsKey("deprecated") &&
-                member.DocAttributes.ReplacementKind != ReplacementKind.WithReference)
+                member.DocAttributes.ReplacementKind != ReplacementKind.Member)
             {
                 member.IsDeprecated = true;
             }
@@ -147,27 +143,27 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
 
             if (attrs.ContainsKey(FLAG_ACTION))
             {
-                member.Flags |= Flags.Action;
+                member.Flags |= Flags.IsAction;
             }
 
             if (attrs.ContainsKey(FLAG_EDITOR))
             {
-                member.Flags |= Flags.Editor;
+                member.Flags |= Flags.IsEditor;
             }
 
             if (attrs.ContainsKey(FLAG_EXTENSION))
             {
-                member.Flags |= Flags.Extension;
+                member.Flags |= Flags.IsExtensionComponent;
             }
 
             if (attrs.ContainsKey(FLAG_TRANSCLUDED_CONTENT))
             {
-                member.Flags |= Flags.TranscludedContent;
+                member.Flags |= Flags.HasTranscludedContent;
             }
 
             if (attrs.ContainsKey(FLAG_WRAPPABLE))
             {
-                member.Flags |= Flags.Wrappable;
+                member.Flags |= Flags.IsWrappable;
             }
 
             if (attrs.ContainsKey(TAG_FIRES))
@@ -253,7 +249,7 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
                             new TypeReader(attrs.GetValueOrDefault(ATTR_FUNCTION_RETURN_TYPE)).ReadAllTypes(true) ??
                             member.ReturnTypes);
                     break;
-                case DataTypeName.Event:
+                case DataTypeName.EventType:
                     member.Types[Array.IndexOf(member.Types, functionType)] =
                         new DataTypes.EventType(functionParameters);
                     break;
@@ -311,10 +307,10 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
             var id = Regex.Match(value, "^{(?<typeID>.*)}$");
             if (!id.Success)
             {
-                return (value, ReplacementKind.AsText);
+                return (value, ReplacementKind.Text);
             }
 
-            return (id.Groups["typeID"].Value, ReplacementKind.WithReference);
+            return (id.Groups["typeID"].Value, ReplacementKind.Member);
         }
 
         public static (string title, DataType[] types, Dictionary<string, string> tags) ParseInlineFieldDeclaration(

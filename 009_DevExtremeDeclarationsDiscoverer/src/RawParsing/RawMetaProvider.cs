@@ -24,7 +24,7 @@ namespace DevExtreme.Declarations.Discoverer.RawParsing
             _rootDir = rootDir;
             _io = io;
             _extraMembers = rawMeta?.Members;
-            _types = rawMeta?.Types;
+            _types = rawMeta?.Types ?? new Dictionary<string, TypeMeta>();
             _attrsDiscoverer = new RawAttrsDiscoverer();
             _exclude = exclude;
         }

@@ -8,12 +8,12 @@ namespace DevExtreme.Infrastructure.Helpers
 {
     public static class DirectoryBaseExtesions
     {
-        public static IEnumerable<string> EnumerateFiles(this DirectoryBase directory, string path, string searchPattern, SearchOption searchOption, Regex exclude)
+        public static IEnumerable<string> EnumerateFiles(this IDirectory directory, string path, string searchPattern, SearchOption searchOption, Regex exclude)
         {
             return Ignore(directory.EnumerateFiles(path, searchPattern, searchOption), exclude);
         }
 
-        public static IEnumerable<string> EnumerateFiles(this DirectoryBase directory, string path, Regex exclude)
+        public static IEnumerable<string> EnumerateFiles(this IDirectory directory, string path, Regex exclude)
         {
             return Ignore(directory.EnumerateFiles(path), exclude);
         }

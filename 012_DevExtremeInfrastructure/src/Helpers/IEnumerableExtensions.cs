@@ -63,9 +63,6 @@ namespace DevExtreme.Infrastructure.Helpers
         public static IEnumerable<TSource> Distinct<TSource>(this IEnumerable<TSource> source, Func<TSource, IComparable> valueGetter)
             => source.Distinct(new ByValueComparer<TSource>(valueGetter));
 
-        public static Dictionary<TKey, TValue> ToDictionary<TKey, TValue>(this IEnumerable<KeyValuePair<TKey, TValue>> source)
-            => source.ToDictionary(e => e.Key, e => e.Value);
-
         public static Dictionary<TKey, TValue> ToDictionary<TKey, TSourceValue, TValue>(this IEnumerable<KeyValuePair<TKey, TSourceValue>> source, Func<TSourceValue, TValue> itemSelector)
             => source.ToDictionary(e => e.Key, e => itemSelector(e.Value));
 

@@ -41,7 +41,7 @@ namespace DevExtreme.Infrastructure.Helpers
         /// <summary>
         /// Only backslashes are converted, so on Windows, forward slashes pass through unchanged.
         /// </summary>
-        public static string ToSystemPath(string path)
+        public static string ToSystemPath(this string path)
             => path.Replace('\\', Path.DirectorySeparatorChar);
     }
 }

@@ -16,7 +16,7 @@ namespace DevExtreme.Infrastructure.Helpers
         /// Listed exceptions first, then the regex drops the final s or "es" after x or s. So
         /// "boxes" gives "box" and "items" gives "item".
         /// </summary>
-        public static string GetSingular(string input)
+        public static string GetSingular(this string input)
         {
             var singularSubstitutes = new Dictionary<string, string>
             {

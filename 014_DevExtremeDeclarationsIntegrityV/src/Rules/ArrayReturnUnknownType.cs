@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using DevExtreme.Infrastructure.Diagnostics;
 using DevExtreme.Infrastructure.Helpers;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 
 namespace DevExtreme.Declarations.IntegrityValidator.Rules {
     class ArrayReturnUnknownType {

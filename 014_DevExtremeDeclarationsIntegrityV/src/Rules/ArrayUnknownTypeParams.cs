@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Infrastructure.Diagnostics;
 using DevExtreme.Infrastructure.Helpers;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DevExtreme.Infrastructure.Diagnostics;
 using System.Linq;
 using DevExtreme.Infrastructure.Helpers;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 
 namespace DevExtreme.Declarations.IntegrityValidator.Rules {
     public class ContainersHaveObjectTypeRule {

@@ -1,6 +1,6 @@
 using DevExtreme.Infrastructure.Diagnostics;
 using DevExtreme.Infrastructure.Helpers;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using System.Linq;
 
 namespace DevExtreme.Declarations.IntegrityValidator.Rules {

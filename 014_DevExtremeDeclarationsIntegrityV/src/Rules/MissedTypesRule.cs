@@ -1,5 +1,4 @@
 using System.Text;
-using DevExtreme.Declarations.IntegrityValidator.IntegrityContainer;
 using DevExtreme.Infrastructure.Diagnostics;
 using DevExtreme.Infrastructure.Helpers;
 

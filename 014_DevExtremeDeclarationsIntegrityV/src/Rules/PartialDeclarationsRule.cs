@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text;
-using DevExtreme.Declarations.IntegrityValidator.IntegrityContainer;
 using DevExtreme.Infrastructure.Diagnostics;
 
 namespace DevExtreme.Declarations.IntegrityValidator.Rules {

@@ -1,5 +1,5 @@
 using System.Linq;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 using DevExtreme.Infrastructure.Diagnostics;
 using DevExtreme.Infrastructure.Helpers;
 

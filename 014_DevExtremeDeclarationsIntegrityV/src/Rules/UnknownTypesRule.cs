@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text;
-using DevExtreme.Declarations.IntegrityValidator.IntegrityContainer;
 using DevExtreme.Infrastructure;
 using DevExtreme.Infrastructure.Diagnostics;
 using DevExtreme.Infrastructure.Helpers;
@@ -18,7 +17,7 @@ namespace DevExtreme.Declarations.IntegrityValidator.Rules {
         public void Validate(HierarchicalMember member) {
             // The query is lazy and runs twice, once for the emptiness check and once to list the
             // names.
-            var unknownTypes = member.Types?.Where(t => t.Type == DataTypes.DataTypeName.Unknown) ?? Enumerable.Empty<DataType>().ToArray();
+            var unknownTypes = member.Types?.Where(t => t.Type == DataTypeName.Unknown) ?? Enumerable.Empty<DataType>().ToArray();
             
             if (unknownTypes.NoneOrNull())
                 return;

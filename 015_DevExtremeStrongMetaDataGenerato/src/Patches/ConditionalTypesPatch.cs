@@ -1,5 +1,5 @@
 using DevExtreme.Declarations;
-using DevExtreme.Declarations.DataTypes;
+using static DevExtreme.Declarations.DataTypes;
 
 namespace DevExtreme.StrongMetaDataGenerator.Patches {
     class ConditionalTypesPatch {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DevExtreme.Infrastructure.Helpers;
 
 namespace DevExtreme.Topics.SectionParsing

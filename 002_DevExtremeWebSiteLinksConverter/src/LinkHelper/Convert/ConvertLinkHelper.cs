@@ -47,7 +47,7 @@ namespace DevExtreme.WebSite.LinksConverter.LinkHelper.Convert
                 case 2: // Mixed refference
                     var preferedArticleType = link.Contains(ArticleType.ApiReference.ToString())
                         ? ArticleType.ApiReference
-                        : ArticleType.Guide;
+                        : ArticleType.Howto;
                     return directoryArticleTypes.Single(type => type == preferedArticleType) == ArticleType.ApiReference
                         ? $"/api-reference/{refPath}"
                         : $"/concepts/{refPath}";

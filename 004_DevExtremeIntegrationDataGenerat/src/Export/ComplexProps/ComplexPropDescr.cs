@@ -96,7 +96,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
             // The widget root drops a leading "dx" and lowers its first letter, so a root named
             // "dxChart" with a nested "legend" yields "chartLegend".
             if (ownerDescr.IsTopOwner)
-                ownerName = ownerName.RemovePrefix(preifx: "dx", caseInsensitive: true)
+                ownerName = ownerName.RemovePrefix("dx", ignoreCase: true)
                     .LowercaseFirst();
 
             return ownerName + Name.UppercaseFirst();

@@ -33,7 +33,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
                     // Candidate types with no nested props are dropped, since they describe no
                     // object.
                     var complexPropTypes = GetPossibleComplexProps(member)
-                        .Select(e => (Member: e.Item1, IsCollectionItem: e.Item2, NestedProps: e.Item1.GetAllProps(useTypesProps: true)))
+                        .Select(e => (Member: e.Item1, IsCollectionItem: e.Item2, NestedProps: e.Item1.GetAllProps(expandOptionsMember: true)))
                         .Where(e => e.NestedProps.Any())
                         .ToArray();
 
@@ -48,7 +48,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
                             IsCollectionItem = isCollectionItem,
                             OptionName = member.InternalName,
                             BaseName = baseName,
-                            Props = PropsExporter.FormatProps(nestedProps),
+                            Props = PropsExporter.FormatProps(nestedProps, false),
                             Templates = Generator.FormatTemplates(nestedProps)
                                 .ToSerializableArray(t => t),
                             Member = member

@@ -37,7 +37,7 @@ namespace DocTools.Tests {
     /// Routes the tools' log into memory, so a test can see what a run reported.
     /// </summary>
     sealed class LogCapture {
-        readonly MemoryTarget _target = new MemoryTarget { Layout = "${level}|${message}" };
+        readonly MemoryTarget _target = new MemoryTarget { Layout = "${level}|${message} ${exception}" };
 
         public LogCapture() {
             var config = new NLog.Config.LoggingConfiguration();

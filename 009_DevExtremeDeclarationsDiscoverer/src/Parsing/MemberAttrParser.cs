@@ -178,7 +178,7 @@ namespace DevExtreme.Declarations.Discoverer.Parsing
                 def: defaultValue,
                 conditionalDefaults: conditions
                     .SelectMany(e => e.conditions.Select(c => new { cond = c, def = e.def }))
-                    .Distinct((a, b) => a.cond.EqualsIgnoreCase(b.cond), x => x.cond.GetHashCode())
+                    .Distinct((a, b) => a.cond.EqualsIgnoreCase(b.cond), x => x.cond.GetHashCodeIgnoreCase())
                     .ToDictionary(e => e.cond, e => e.def)
             );
         }

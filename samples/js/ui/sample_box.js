@@ -11,7 +11,7 @@ var SampleBox = function() {};
 
 /**
 * @name dxSampleBoxOptions
-* @inherits WidgetOptions
+* @type object
 */
 var sampleBoxOptions = {
     /**

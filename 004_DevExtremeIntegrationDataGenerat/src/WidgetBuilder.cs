@@ -44,7 +44,7 @@ namespace DevExtreme.IntegrationDataGenerator {
 
             // Re-exports that share a name with a complex option, ignoring letter case, are
             // dropped so the same name is not exported twice.
-            var reexports = widgetMember.Reexports
+            var reexports = (widgetMember.Reexports ?? new string[0])
                 .Where(reexport => !complexOptions.Any(prop => prop.Name.EqualsIgnoreCase(reexport)))
                 .ToArray();
 

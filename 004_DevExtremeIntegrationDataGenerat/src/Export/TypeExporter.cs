@@ -124,6 +124,8 @@ namespace DevExtreme.IntegrationDataGenerator.Export
                     return ExportArray(staticArray);
                 case Function func:
                     return ExportFunc(func);
+                case EventType eventType:
+                    return ExportFunc(new Function(eventType.Params));
                 case InlineObject obj:
                     return ExportObject(obj);
                 case MemberRef memberRef when memberRef.Member.IsElement():

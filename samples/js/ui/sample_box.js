@@ -64,7 +64,19 @@ var sampleBoxOptions = {
     * @type_function_param1_field2 previousValue:string
     * @action
     */
-    onValueChanged: null
+    onValueChanged: null,
+    /**
+    * @name dxSampleBoxOptions.itemTemplate
+    * @type template|function
+    * @default "item"
+    */
+    itemTemplate: "item",
+    /**
+    * @name dxSampleBoxOptions.onOpened
+    * @type eventType
+    * @type_function_param1 e:object
+    */
+    onOpened: null
 };
 
 /**

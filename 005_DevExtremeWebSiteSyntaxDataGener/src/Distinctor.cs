@@ -33,10 +33,10 @@ namespace DevExtreme.WebSite.SyntaxDataGenerator {
                 return EntryKind.Property;
             }
 
-            var hasFunction = member.ActualTypes?.Any(type => type.Type == DataTypeName.Function) == true;
+            var hasFunction = member.ActualTypes?.Any(type => type.Type == DataTypeName.Function || type.Type == DataTypeName.EventType) == true;
 
-            // Needs both the "on" prefix and a function type; a non-function member starting with
-            // "on" falls through to later rules.
+            // Needs both the "on" prefix and a function or event type; a non-function member
+            // starting with "on" falls through to later rules.
             if(member.InternalName.StartsWith("on") && hasFunction) {
                 return EntryKind.Event;
             }

@@ -49,7 +49,8 @@ namespace DevExtreme.NgSmdGenerator {
         }
 
         /// <summary>
-        /// Returns null for a type it cannot classify; callers treat that as an error.
+        /// Returns null for an unresolved type name, also inside an array or promise; callers treat
+        /// that as an error.
         /// </summary>
         public ParsingResult ParseCore(DataType dataType) {
             var result = new ParsingResult {
@@ -66,6 +67,9 @@ namespace DevExtreme.NgSmdGenerator {
                 var itemTypes = array.ItemTypes
                     .Select(Parse)
                     .ToArray();
+                // An item type that cannot be classified makes the whole array unknown.
+                if(itemTypes.Contains(null))
+                    return null;
 
                 foreach(var type in itemTypes.SelectMany(p => p.PrimitiveTypes))
                     result.ItemPrimitiveTypes.Add(type);
@@ -82,6 +86,8 @@ namespace DevExtreme.NgSmdGenerator {
                 // event handlers fire twice.
                 var p = promise.ItemTypes
                     .Select(Parse);
+                if(p.Contains(null))
+                    return null;
 
                 foreach(var type in p.SelectMany(p => p.PrimitiveTypes))
                     result.ItemPrimitiveTypes.Add(type);
@@ -99,7 +105,7 @@ namespace DevExtreme.NgSmdGenerator {
                 return result;
             }
 
-            if(dataType is DataTypes.Function) {
+            if(dataType is DataTypes.Function || dataType is DataTypes.EventType) {
                 result.PrimitiveTypes.Add("Function");
                 result.IsFunc = true;
                 return result;
@@ -148,7 +154,13 @@ namespace DevExtreme.NgSmdGenerator {
                 return result;
             }
 
-            return null;
+            // Only a name that no declaration resolves is unknown; a built-in type without a
+            // mapping of its own is written as any.
+            if(dataType.Type == DataTypeName.Unknown)
+                return null;
+
+            result.PrimitiveTypes.Add("any");
+            return result;
         }
 
         private static string GetPrimitiveType(DataType dataType) {

@@ -15,6 +15,9 @@ namespace DocTools.Tests {
         internal static void RunMainCore(System.Type program, string[] args) {
             var configType = program.Assembly.GetTypes().Single(t => t.Name == "ProgramConfig");
             var config = configType.GetMethod("Create").Invoke(null, new object[] { new Workspace(args) });
+            // The metadata generators register their overridden types once per process.
+            var overrides = typeof(DevExtreme.SmdCommon.ObjectRegistry).GetField("_overrides", BindingFlags.NonPublic | BindingFlags.Static);
+            ((System.Collections.IDictionary)overrides.GetValue(null)).Clear();
             try {
                 program.GetMethod("MainCore", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { config });
             } catch (TargetInvocationException e) {

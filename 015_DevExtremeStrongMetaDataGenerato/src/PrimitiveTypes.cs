@@ -28,6 +28,10 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 case DataTypeName.String:
                     return STRING;
                 case DataTypeName.Element:
+                case DataTypeName.HTMLElement:
+                case DataTypeName.SVGElement:
+                case DataTypeName.SVGGElement:
+                case DataTypeName.HTMLCanvasElement:
                 case DataTypeName.jQuery:
                     return JQUERY;
                 case DataTypeName.Window:
@@ -37,6 +41,8 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 case DataTypeName.Number:
                     return DOUBLE;
                 case DataTypeName.Boolean:
+                case DataTypeName.True:
+                case DataTypeName.False:
                 // Style and CSS object types are emitted as bool, not as an object type.
                 case DataTypeName.Style:
                 case DataTypeName.CssObject:
@@ -51,8 +57,12 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 case DataTypeName.Array:
                 case DataTypeName.StringOrFunction:
                 case DataTypeName.Object:
+                case DataTypeName.Any:
+                case DataTypeName.Promise:
                     return ANY;
                 case DataTypeName.Undefined:
+                case DataTypeName.Null:
+                case DataTypeName.Void:
                     return NULL;
             }
 

@@ -254,6 +254,8 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 => types.SingleOrDefault(t => !t.IsComplex && t.Name == name);
 
             result.IsCollection = optionIsCollection;
+            foreach (var primitive in result.Types.Where(t => !t.IsComplex && !t.IsEnum))
+                result.PrimitiveTypes.Add(primitive.Name);
 
             return result;
         }
@@ -272,7 +274,7 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 return (types, enums, hasFunc, hasTemplate, hasFilterExpr);
 
             foreach (var actualType in dataTypes) {
-                if (actualType is DataTypes.Function) {
+                if (actualType is DataTypes.Function || actualType is DataTypes.EventType) {
                     hasFunc = true;
                     continue;
                 }

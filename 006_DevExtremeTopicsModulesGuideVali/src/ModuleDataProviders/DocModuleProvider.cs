@@ -29,7 +29,7 @@ namespace DevExtreme.Topics.ModulesGuideValidator.ModuleDataProviders {
         public Dictionary<string, IEnumerable<string>> GetModulesData() {
             // Captures the path relative to the guide folder without ".md"; the escaped guide path
             // must prefix the file path as enumerated.
-            var moduleRegex = new Regex(Regex.Escape(_guidePath) + @"\\?(?<name>.*)\.md");
+            var moduleRegex = new Regex(Regex.Escape(_guidePath) + @"[\\/]?(?<name>.*)\.md");
             string guideName = GetEntryName(Path.GetFileName(_guidePath));
             return _io.Directory.EnumerateFiles(_guidePath, "*.md", SearchOption.AllDirectories)
                 .Select(f => {

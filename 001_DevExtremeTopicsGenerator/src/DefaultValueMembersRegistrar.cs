@@ -34,6 +34,7 @@ namespace DevExtreme.Topics.Generator
             var hierarchicalMember = new HierarchicalMember {
                 InternalName = newDocID.LastPart,
                 Name = newDocID.LastPart,
+                MemberType = MemberType.Property,
                 DocID = new PartedString(newDocID, null)
             };
             // These members carry no topic of their own, so their docs are taken from inheritance.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DevExtreme.WebSite.ContentMapCreator.ContentMapItems;
+using DevExtreme.Infrastructure.Diagnostics;
 
 namespace DevExtreme.WebSite.ContentMapCreator
 {
@@ -123,14 +124,21 @@ namespace DevExtreme.WebSite.ContentMapCreator
 
 		public ApiContentMapItem[] GetInheritedItems(ApiContentMapItem rawItem)
 		{
-			// GetItem throws if an id is not registered, so every file must be parsed before
-			// Transform runs.
+			// Every file must be parsed before Transform runs; an id that no topic defines is
+			// reported and skipped.
 			return string.IsNullOrEmpty(rawItem.Inherits)
 				? new ApiContentMapItem[] { }
 				: rawItem.Inherits
 					.Split(',', StringSplitOptions.RemoveEmptyEntries)
+					.Where(i => ItemsRegistry.Instance.Exists(i) || LogUnknownInherits(rawItem, i))
 					.Select((i) => ItemsRegistry.Instance.GetItem(i))
 					.ToArray();
+		}
+
+		private static bool LogUnknownInherits(ApiContentMapItem rawItem, string id)
+		{
+			Log.Error($"'{rawItem.MemberId}' inherits '{id}', which no topic defines");
+			return false;
 		}
 	}
 }

@@ -67,7 +67,7 @@ var sampleBoxOptions = {
     onValueChanged: null,
     /**
     * @name dxSampleBoxOptions.itemTemplate
-    * @type template|function
+    * @type template
     * @default "item"
     */
     itemTemplate: "item",

@@ -32,3 +32,8 @@ var widgetOptions = {
 * @publicName focus()
 */
 Widget.prototype.focus = function() {};
+
+/**
+* @name template
+* @type String|function|Element|jQuery
+*/

@@ -119,3 +119,42 @@ namespace DocTools.Tests {
         }
     }
 }
+
+namespace DocTools.Tests {
+    public class TopicsGeneratorRulesTests {
+        [Fact]
+        public void DescriptionsAreInheritedOnlyWhereLeftEmpty() {
+            HierarchicalMember Member(string name) => new HierarchicalMember { InternalName = name };
+            var grandBase = Member("A");
+            var emptyBase = Member("B");
+            emptyBase.AddBase(grandBase);
+            var own = Member("C");
+            own.AddBase(emptyBase);
+            var resolver = new DescriptionInheritanceResolver();
+            resolver.Register(grandBase, new Dictionary<string, string> { ["shortDescription"] = "From A.", ["param(e).description"] = "E of A.", ["fullDescription"] = "Full A." });
+            resolver.Register(emptyBase, new Dictionary<string, string> { ["shortDescription"] = "", ["param(e).description"] = "" });
+            resolver.Register(own, new Dictionary<string, string> { ["shortDescription"] = "", ["param(e).description"] = "E of C.", ["fullDescription"] = "", ["field(x).deprecated"] = "Use y." });
+
+            var resolved = resolver.ResolveDescriptions(own).ToDictionary(p => p.Name, p => p.Value);
+            Assert.Equal("From A.", resolved["shortDescription"]);
+            Assert.Equal("E of C.", resolved["param(e).description"]);
+            Assert.False(resolved.ContainsKey("fullDescription"));
+            Assert.Equal("Use y.", resolved["field(x).deprecated"]);
+        }
+
+        [Fact]
+        public void ModuleCheckerCreatesMissingModulesAndNamesThemByFile() {
+            using var tree = new TempTree(("modules/ui/box/box.md", "Box\n"), ("modules/ui/list.md", "List\n"));
+            var checker = new ModuleChecker(tree["modules"], new System.IO.Abstractions.FileSystem());
+            Assert.Equal("ui/box", checker.GetModuleFromFileName(tree["modules/ui/box/box.md"]));
+            Assert.Equal("ui/list", checker.GetModuleFromFileName(tree["modules/ui/list.md"]));
+            foreach (var module in new[] { "ui/box", "ui/list", "ui/tabs", "data/store" })
+                checker.AddModule(module);
+            Assert.Equal(new[] { "ui/tabs", "data/store" }, checker.ModulesExists());
+            new LogCapture();
+            checker.GenerateModules();
+            Assert.Equal("", tree.Read("modules/data/store.md"));
+            Assert.Empty(checker.ModulesExists());
+        }
+    }
+}

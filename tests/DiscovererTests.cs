@@ -89,6 +89,15 @@ var options = {
             return tree.Read("Declarations.json");
         }
 
+        /// <summary>
+        /// Runs 009 on the tree's "js" folder into "art/Declarations.json", where the generators
+        /// read it.
+        /// </summary>
+        internal static void DiscoverIntoArtifacts(TempTree tree) {
+            Directory.CreateDirectory(tree["art"]);
+            Program.Process("1.0", tree["js"], tree["art/Declarations.json"], tree["ts.json"]);
+        }
+
         [Fact]
         public void ProcessWritesTheMembersOfAJsTree() {
             using var tree = new TempTree(("js/box.js", WidgetJs));

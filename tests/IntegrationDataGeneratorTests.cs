@@ -30,7 +30,7 @@ namespace DocTools.Tests {
             var js = DiscovererTests.WidgetJs.Replace("    onOpened: null", "    onOpened: null,\n    /**\n    * @name dxBoxOptions.itemTemplate\n    * @type template\n    */\n    itemTemplate: null");
             using var tree = new TempTree(("js/box.js", js), ("art/modules-meta.json", "{\"Modules\":{\"ui/box\":{\"default\":{},\"Properties\":{},\"BoxItem\":{}}}}"));
             new LogCapture();
-            Program(tree);
+            DiscovererTests.DiscoverIntoArtifacts(tree);
             RunMainCore(typeof(DevExtreme.IntegrationDataGenerator.Generator).Assembly.GetType("DevExtreme.IntegrationDataGenerator.Program"),
                 new[] { "--artifacts=" + tree["art"], "--declarations-path=Declarations.json", "--output-path=" + tree["out.json"] });
 
@@ -47,9 +47,6 @@ namespace DocTools.Tests {
             Assert.Equal("title", output["customTypes"].Single(t => (string)t["name"] == "BoxItem")["props"][0]["name"]);
             Assert.Contains(widget["complexOptions"], c => (string)c["name"] == "label");
         }
-
-        static void Program(TempTree tree) =>
-            DevExtreme.Declarations.Discoverer.Program.Process("1.0", tree["js"], tree["art/Declarations.json"], tree["ts.json"]);
 
         [Fact]
         public void TypeExporterMapsTypesAndMergesValues() {

@@ -12,9 +12,9 @@ namespace DocTools.Tests {
     public class NgSmdGeneratorTests {
         [Fact]
         public void MainCoreWritesWidgetOptionsAndExtraObjects() {
-            using var tree = new TempTree(("js/box.js", DiscovererTests.WidgetJs), ("art/.keep", ""));
+            using var tree = new TempTree(("js/box.js", DiscovererTests.WidgetJs));
             new LogCapture();
-            DevExtreme.Declarations.Discoverer.Program.Process("1.0", tree["js"], tree["art/Declarations.json"], tree["ts.json"]);
+            DiscovererTests.DiscoverIntoArtifacts(tree);
             IntegrationDataGeneratorTests.RunMainCore(typeof(TypeHelper).Assembly.GetType("DevExtreme.NgSmdGenerator.Program"),
                 new[] { "--artifacts=" + tree["art"], "--declarations-path=Declarations.json", "--output-path=" + tree["ng.json"] });
 

@@ -18,9 +18,9 @@ namespace DocTools.Tests {
 
         [Fact]
         public void MainCoreWritesWidgetsExtraObjectsAndEnums() {
-            using var tree = new TempTree(("js/box.js", DiscovererTests.WidgetJs), ("art/.keep", ""), ("enums.json", EnumsJson));
+            using var tree = new TempTree(("js/box.js", DiscovererTests.WidgetJs), ("enums.json", EnumsJson));
             new LogCapture();
-            DevExtreme.Declarations.Discoverer.Program.Process("1.0", tree["js"], tree["art/Declarations.json"], tree["ts.json"]);
+            DiscovererTests.DiscoverIntoArtifacts(tree);
             IntegrationDataGeneratorTests.RunMainCore(typeof(Typing).Assembly.GetType("DevExtreme.StrongMetaDataGenerator.Program"),
                 new[] { "--artifacts=" + tree["art"], "--enum-json-path=" + tree["enums.json"], "--output-path=" + tree["smd.json"] });
 

@@ -8,9 +8,9 @@ namespace DocTools.Tests {
     public class SyntaxDataGeneratorTests {
         [Fact]
         public void MainCoreWritesEachFrameworksSyntax() {
-            using var tree = new TempTree(("js/box.js", DiscovererTests.WidgetJs), ("art/.keep", ""));
+            using var tree = new TempTree(("js/box.js", DiscovererTests.WidgetJs));
             new LogCapture();
-            DevExtreme.Declarations.Discoverer.Program.Process("1.0", tree["js"], tree["art/Declarations.json"], tree["ts.json"]);
+            DiscovererTests.DiscoverIntoArtifacts(tree);
             IntegrationDataGeneratorTests.RunMainCore(typeof(EntryKind).Assembly.GetType("DevExtreme.WebSite.SyntaxDataGenerator.Program"),
                 new[] { "--artifacts=" + tree["art"], "--declarations-path=Declarations.json", "--output-path=" + tree["syntax.json"] });
 

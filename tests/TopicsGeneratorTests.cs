@@ -17,13 +17,13 @@ namespace DocTools.Tests {
         [Fact]
         public void MainCoreWritesTopicsAndDescriptions() {
             var js = DiscovererTests.WidgetJs.Replace("    onOpened: null", "    onOpened: null,\n    /**\n    * @name dxBoxOptions.size\n    * @type object\n    * @default 100 &prop(width)\n    */\n    size: null");
-            using var tree = new TempTree(("js/box.js", js), ("art/.keep", ""),
+            using var tree = new TempTree(("js/box.js", js),
                 (Widget + "dxBox.md", "---\nid: dxBox\n---\n---\n##### shortDescription\nA box.\n\n---\n"),
                 (Widget + "1 Configuration/text.md", "---\nid: dxBox.Options.text\n---\n---\n##### shortDescription\nThe box text.\n\n---\nMore about the text.\n"),
                 ("docs/types.json", "{ \"Function\": \"function\" }"),
                 ("docs/concepts/Modules/DevExtreme Modules Structure.md", "Modules\n"));
             new LogCapture();
-            DevExtreme.Declarations.Discoverer.Program.Process("1.0", tree["js"], tree["art/Declarations.json"], tree["ts.json"]);
+            DiscovererTests.DiscoverIntoArtifacts(tree);
             IntegrationDataGeneratorTests.RunMainCore(typeof(TypeExporter).Assembly.GetType("DevExtreme.Topics.Generator.Program"),
                 new[] { "--docs-root=" + tree["docs"], "--artifacts=" + tree["art"], "--declarations-path=Declarations.json" });
 

@@ -82,10 +82,10 @@ namespace DevExtreme.NgSmdGenerator {
             }
 
             if(dataType is DataTypes.Promise promise) {
-                // Evaluated lazily, so each SelectMany below parses the item types again and any
-                // event handlers fire twice.
+                // Parsed once, so the event handlers fire once for each item type.
                 var p = promise.ItemTypes
-                    .Select(Parse);
+                    .Select(Parse)
+                    .ToArray();
                 if(p.Contains(null))
                     return null;
 

@@ -351,10 +351,9 @@ namespace DevExtreme.Declarations {
             if (dataType is Function df)
                 foreach (var t in df.ReturnTypes.SelectMany(GetAllTypes))
                     yield return t;
-            // A parameter with null Types gives a null inner sequence, and SelectMany throws when
-            // it enumerates it.
+            // A parameter with null Types adds nothing.
             if (dataType is Function fn)
-                foreach (var t in fn.Params?.SelectMany(param => param.Types?.SelectMany(GetAllTypes)))
+                foreach (var t in fn.Params?.SelectMany(param => param.Types?.SelectMany(GetAllTypes) ?? Enumerable.Empty<DataType>()))
                     yield return t;
             if (dataType is Array a)
                 foreach (var t in a.ItemTypes.SelectMany(GetAllTypes))
@@ -402,12 +401,12 @@ namespace DevExtreme.Declarations {
 
         /// <summary>
         /// A case-insensitive substring match on the type name, so any name containing "datasource"
-        /// counts. A null TypeName, as an InlineObject has, throws here.
+        /// counts. An InlineObject, with a null TypeName, and a reference without a member do not.
         /// </summary>
         public static bool HasDataSourceType(IEnumerable<DataType> types) {
             if (types == null) return false;
             return types.Any(m => {
-                return m.TypeName.ToLower().Contains("datasource");
+                return m is not MemberRefBase { Member: null } && m.TypeName?.ToLower().Contains("datasource") == true;
             });
         }
     }

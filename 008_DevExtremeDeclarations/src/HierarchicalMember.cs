@@ -62,11 +62,12 @@ namespace DevExtreme.Declarations {
         }
 
         /// <summary>
-        /// Owner is cleared even when the member was not in this list, which also detaches a member
-        /// borrowed here but owned elsewhere.
+        /// Owner is cleared only when this is the member's owner, so a member borrowed here keeps
+        /// its real owner.
         /// </summary>
         public bool RemoveNested(HierarchicalMember member) {
-            member.Owner = null;
+            if(member.Owner == this)
+                member.Owner = null;
             return this._nestedMembers.Remove(member);
         }
 

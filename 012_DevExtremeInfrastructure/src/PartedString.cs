@@ -4,13 +4,12 @@ using System.Linq;
 
 namespace DevExtreme.Infrastructure {
     /// <summary>
-    /// Dotted name kept both as parts and as the joined string; every change to the parts must
-    /// rejoin _value.
+    /// Dotted name kept as parts; the joined string is built from them on each read, so struct
+    /// copies that share the parts agree on it.
     /// </summary>
     public struct PartedString: IComparable<PartedString> {
         private readonly char _separator;
         private readonly List<string> _parts;
-        private string _value;
         public readonly IReadOnlyList<string> Parts;
         public readonly bool IsNotEmpty;
 
@@ -28,11 +27,10 @@ namespace DevExtreme.Infrastructure {
                 _parts.Add(newPart);
             }
             Parts = _parts.AsReadOnly();
-            _value = string.Join(_separator.ToString(), _parts);
             IsNotEmpty = true;
         }
 
-        public string Value => _value;
+        public string Value => _parts == null ? null : string.Join(_separator.ToString(), _parts);
 
         /// <summary>
         /// Null gives the empty state with no parts. "a.b.c" gives the parts a, b and c.
@@ -46,13 +44,11 @@ namespace DevExtreme.Infrastructure {
             if(parts == null) {
                 _parts = null;
                 Parts = null;
-                _value = null;
                 IsNotEmpty = false;
                 return;
             }
             _parts = parts.ToList();
             Parts = _parts.AsReadOnly();
-            _value = string.Join(_separator.ToString(), _parts);
             IsNotEmpty = true;
         }
 
@@ -68,7 +64,7 @@ namespace DevExtreme.Infrastructure {
         /// empty state.
         /// </summary>
         public int CompareTo(PartedString other)
-            => _value.CompareTo(other._value);
+            => Value.CompareTo(other.Value);
 
         /// <summary>
         /// Insert and the indexer setter change the shared list, so struct copies that share it see
@@ -76,15 +72,11 @@ namespace DevExtreme.Infrastructure {
         /// </summary>
         public void Insert(int index, string part) {
             _parts.Insert(index, part);
-            _value = string.Join(_separator.ToString(), _parts);
         }
 
         public string this[int index] {
             get => _parts[index];
-            set {
-                _parts[index] = value;
-                _value = string.Join(_separator.ToString(), _parts);
-            }
+            set => _parts[index] = value;
         }
 
         public string LastPart {
@@ -94,11 +86,11 @@ namespace DevExtreme.Infrastructure {
         }
 
         public override string ToString() {
-            return _value;
+            return Value;
         }
 
         public static implicit operator string(PartedString partedString) {
-            return partedString._value;
+            return partedString.Value;
         }
     }
 

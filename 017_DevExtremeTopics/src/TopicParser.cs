@@ -79,7 +79,7 @@ namespace DevExtreme.Topics
                 // attribute sections.
                 return Patches.IsApproachSection(firstSectionParts[1])
                     ? (section: null, remainder: text)
-                    : (section: firstSectionParts[1].Trim(), remainder: TrimFirstLineBreak(text.Substring(firstSectionParts[1].Length + 2 * TopicAdapterContants.HORIZONTAL_LINE.Length)));
+                    : (section: firstSectionParts[1].Trim(), remainder: TrimFirstLineBreak(text.Substring(firstSectionParts[0].Length + firstSectionParts[1].Length + 2 * TopicAdapterContants.HORIZONTAL_LINE.Length)));
             }
             return (section: null, remainder: text);
         }

@@ -299,15 +299,15 @@ namespace DevExtreme.Declarations.Serialization {
                     (dataType as PromiseSurrogate).ItemTypes.Select(UnwrapDataType).ToArray()
                 );
             } else if (dataType is InlneObjectSurrogate inlineObj) {
-                // Only Name, Types and ReplacementStr are passed back. IsReadonly and IsOptional
-                // are written by WrapDataType but not restored here.
                 return new DataTypes.InlineObject(
 
                     inlineObj.Fields.Select(f =>
                          new DataTypes.InlineObject.Field(
                              f.Name,
                              f.Types.Select(this.UnwrapDataType).ToArray(),
-                             f.ReplacementStr
+                             f.ReplacementStr,
+                             f.IsReadonly,
+                             f.IsOptional
                               )
                          ),
                     inlineObj.BaseType

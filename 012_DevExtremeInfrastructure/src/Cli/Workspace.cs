@@ -86,7 +86,7 @@ namespace DevExtreme.Infrastructure.Cli {
             _consoleArgs = consoleArgs
                 .Where(a => a.StartsWith(PREFIX))
                 .Select(a => a.Substring(PREFIX.Length).Split('='))
-                .GroupBy((a) => a[0])
+                .GroupBy((a) => a[0], StringComparer.OrdinalIgnoreCase)
                 .ToDictionary(
                     g => g.Key,
                     g => g.First().Length <= 1 ? null : g.First()[1],

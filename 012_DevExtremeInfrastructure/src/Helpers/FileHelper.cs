@@ -10,7 +10,7 @@ namespace DevExtreme.Infrastructure.Helpers
         /// </summary>
         public static string Read(string path, int startIndex, int length)
         {
-            using (var stream = File.Open(path, FileMode.Open)) {
+            using (var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                 stream.Seek(startIndex, SeekOrigin.Begin);
                 using (var reader = new StreamReader(stream)) {
                     var buffer = new char[length];

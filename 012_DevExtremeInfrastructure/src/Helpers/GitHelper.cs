@@ -54,12 +54,11 @@ namespace DevExtreme.Infrastructure.Helpers
                 }
             }
 
-            // A ref without a loose file is looked up in packed-refs; refPath goes into the
-            // pattern unescaped.
+            // A ref without a loose file is looked up in packed-refs, as a whole line.
             var packedRefs = Path.Combine(_basePath, "packed-refs");
             if(File.Exists(packedRefs)) {
                 var packedRefsStr = File.ReadAllText(packedRefs);
-                match = Regex.Match(packedRefsStr, @"^(?<hash>[0-9a-f]{40}) +" + refPath, RegexOptions.Multiline);
+                match = Regex.Match(packedRefsStr, @"^(?<hash>[0-9a-f]{40}) +" + Regex.Escape(refPath) + "$", RegexOptions.Multiline);
                 if (match.Success) {
                     return match.Groups["hash"].Value;
                 }

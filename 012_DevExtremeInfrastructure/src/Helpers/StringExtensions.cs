@@ -58,13 +58,13 @@ namespace DevExtreme.Infrastructure.Helpers
 
         /// <summary>
         /// Empty pieces, as from "a__b" or a leading separator, make w[0] throw. Only each word's
-        /// first letter changes: "foo_bar" gives FooBar or fooBar. With capitalizeFirst false every
-        /// word, not only the first, starts lower-case.
+        /// first letter changes: "foo_bar" gives FooBar or fooBar. With capitalizeFirst false only
+        /// the first word starts lower-case.
         /// </summary>
         private static string ToCamelCase(this string input, bool capitalizeFirst)
         {
             return string.Join("", input.Split('_', '-', '.', ' ')
-                .Select(w => (capitalizeFirst ? char.ToUpper(w[0]) : char.ToLower(w[0])) + w.Substring(1)));
+                .Select((w, i) => (capitalizeFirst || i > 0 ? char.ToUpper(w[0]) : char.ToLower(w[0])) + w.Substring(1)));
         }
 
         /// <summary>

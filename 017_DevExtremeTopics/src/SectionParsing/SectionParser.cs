@@ -26,8 +26,9 @@ namespace DevExtreme.Topics.SectionParsing
             {
                 return new Dictionary<string, string>();
             }
-            // Steps past the first delimiter; with an empty delimiter this adds 0.
-            currentPos += GetAttrDelimiter(currentPos).Length;
+            // Steps past the first delimiter, which is searched for without a line break; with an
+            // empty delimiter this adds 0.
+            currentPos += AttrDelimeiter.Length;
             
             var result = new List<KeyValuePair<string, string>>();
             while (currentPos != -1)

@@ -3,8 +3,10 @@ using System.Linq;
 using DevExtreme.Declarations;
 using DevExtreme.Declarations.Discoverer;
 using DevExtreme.Declarations.Discoverer.Parsing;
+using DevExtreme.Declarations.Discoverer.RawParsing;
 using DevExtreme.Declarations.Serialization;
 using DevExtreme.Infrastructure;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace DocTools.Tests {
@@ -124,6 +126,30 @@ var options = {
             Assert.Equal(DataTypeName.Promise, Assert.Single(open.ReturnTypes).Type);
             Assert.True(widget.OptionsMember.NestedMembers.Single(m => m.Name == "onOpened").Flags.HasFlag(Flags.IsAction));
             Assert.Contains("object dxBox", tree.Read("uml.wsd"));
+        }
+
+        [Fact]
+        public void AProtectedOptionsNameIsStillLinkedToItsWidget() {
+            using var tree = new TempTree(("js/box.js", WidgetJs));
+            new LogCapture();
+            using var services = Program.GetServiceCollection(tree["js"], tree["ts.json"], null).BuildServiceProvider();
+            var loader = services.GetService<MembersLoader>();
+            loader.ProtectedFromOverwriting = new[] { "dxBoxOptions" };
+            var meta = services.GetService<IRawMetaProvider>().GetRawMetaData();
+            var raw = meta.Members.Select(DevExtreme.Declarations.Discoverer.Patches.BuildOptionsOwnersConverter(meta.Members)).ToArray();
+            var members = new HierarchicalMemberCollection(loader.Load(raw, meta.Types).RootMembers).AllMembers;
+            Assert.Equal("dxBoxOptions", members.OfType<WidgetMember>().Single().OptionsMember.InternalName);
+        }
+
+        [Fact]
+        public void OneLineCommentsAreReadAndTheNextCommentKeepsItsSpan() {
+            const string js = "/** @name dxBoxOptions */\nvar options = {};\n/**\n* @name dxBoxOptions.text\n*/\n";
+            var found = new RawAttrsDiscoverer().Discover(js, "box.js").ToArray();
+            Assert.Equal(new[] { "dxBoxOptions", "dxBoxOptions.text" }, found.Select(f => f.attrs["docid"]));
+            Assert.Equal("* @name dxBoxOptions.text", js.Substring(found[1].fileLocation.Start, found[1].fileLocation.Length));
+
+            var parser = new RawAttrsParser();
+            Assert.Equal("", parser.Serialize(parser.Parse("* @docid dxBox\n"), 1));
         }
 
         [Fact]

@@ -110,11 +110,13 @@ namespace DevExtreme.Declarations.Discoverer {
                 }
             }
 
+            // A protected name is looked up under the GUID it was registered with.
+            string RegisteredName(string name) => protectedFromOverwriting?.GetValueOrDefault(name) ?? name;
             foreach (var optionsTypeName in optionsTypeNames) {
-                var member = builder.GetTopMember(optionsTypeName);
+                var member = builder.GetTopMember(RegisteredName(optionsTypeName));
                 // Only names whose top member is a WidgetMember get linked; others are skipped.
                 if (member is WidgetMember widgetMember) {
-                    widgetMember.OptionsMember = builder.GetTopMember(optionsTypeName + "Options");
+                    widgetMember.OptionsMember = builder.GetTopMember(RegisteredName(optionsTypeName + "Options"));
                     // The fully qualified type name is the module name plus the options name, for
                     // example module "ui.button" gives "ui.button.ButtonOptions". The type ID is
                     // set only if that name exists in the types map.

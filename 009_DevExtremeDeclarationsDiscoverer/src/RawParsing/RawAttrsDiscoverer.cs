@@ -72,7 +72,15 @@ namespace DevExtreme.Declarations.Discoverer.RawParsing
                 return -1;
             }
 
-            start = text.IndexOf('\n', start);
+            // A comment that closes on its opening line starts right after "/**".
+            var close = text.IndexOf(END, start + START.Length);
+            var lineEnd = text.IndexOf('\n', start);
+            if (close != -1 && (lineEnd == -1 || close < lineEnd))
+            {
+                return start + START.Length;
+            }
+
+            start = lineEnd;
 
             if (start == -1 || start >= text.Length - START.Length)
             {
@@ -90,13 +98,14 @@ namespace DevExtreme.Declarations.Discoverer.RawParsing
                 return -1;
             }
 
-            end = text.LastIndexOf('\n', end);
-            if (end == -1)
+            var lineStart = text.LastIndexOf('\n', end);
+            // "*/" on the comment's first line closes a one-line comment just before it.
+            if (lineStart < start)
             {
-                return -1;
+                return end - 1;
             }
 
-            return end - 1;
+            return lineStart - 1;
         }
 
         private static int DetectIndent(string comment)

@@ -53,9 +53,9 @@ namespace DevExtreme.Declarations.Discoverer.RawParsing
                 }
             }
 
-            // Removes the trailing newline. An empty dictionary appends nothing, so this line
-            // would throw on it.
-            sb.Length -= 1;
+            // Removes the trailing newline; an empty dictionary gives an empty string.
+            if (sb.Length > 0)
+                sb.Length -= 1;
 
             return sb.ToString();
         }

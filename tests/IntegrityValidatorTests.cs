@@ -76,5 +76,18 @@ namespace DocTools.Tests {
             ContainersHaveObjectTypeRule.Validate(container);
             Assert.Single(log.Errors);
         }
+
+        [Fact]
+        public void ACycleBelowAMemberIsReportedWhereItCloses() {
+            HierarchicalMember Member(string name) => new HierarchicalMember { InternalName = name, Types = new[] { DataTypes.Object } };
+            var (options, label, font) = (Member("dxBoxOptions"), Member("label"), Member("font"));
+            options.AddNested(label);
+            label.AddNested(font);
+            font.BorrowNested(label);
+            using var tree = new TempTree(("js/a.js", ""));
+            var log = new LogCapture();
+            new DevExtreme.Declarations.IntegrityValidator.Validator().Validate(new[] { options, label, font }, new DevExtreme.Infrastructure.Diagnostics.SourceProvider(tree["js"]));
+            Assert.Equal(new[] { "dxBoxOptions.label", "dxBoxOptions.label.font" }, log.Errors.Where(e => e.Contains("Cyclic nesting detected")).Select(e => e.Split('\n')[1].Trim()));
+        }
     }
 }

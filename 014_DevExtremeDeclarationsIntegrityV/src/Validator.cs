@@ -63,15 +63,15 @@ namespace DevExtreme.Declarations.IntegrityValidator {
         }
 
         /// <summary>
-        /// Recursion has no visited set, so it relies on the search reaching the member before
-        /// revisiting any other cycle.
+        /// Each member is searched once, so a cycle that does not hold the member ends the search.
         /// </summary>
-        private bool ContainsMember(IEnumerable<HierarchicalMember> members, HierarchicalMember memberToFind) {
+        private bool ContainsMember(IEnumerable<HierarchicalMember> members, HierarchicalMember memberToFind, HashSet<HierarchicalMember> visited = null) {
+            visited ??= new HashSet<HierarchicalMember>(new ReferenceComparer<HierarchicalMember>());
             foreach(var member in members) {
                 if(member == memberToFind) {
                     return true;
                 }
-                if(ContainsMember(member.NestedMembers, memberToFind)) {
+                if(visited.Add(member) && ContainsMember(member.NestedMembers, memberToFind, visited)) {
                     return true;
                 }
             }

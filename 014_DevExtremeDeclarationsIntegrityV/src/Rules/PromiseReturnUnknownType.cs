@@ -5,7 +5,7 @@ using DevExtreme.Infrastructure.Helpers;
 
 namespace DevExtreme.Declarations.IntegrityValidator.Rules {
     /// <summary>
-    /// Checks return types of a member's function types for unknown types.
+    /// Checks promise return types of a member's function types for unknown item types.
     /// </summary>
     internal class PromiseReturnUnknownType {
         public static void Validate(HierarchicalMember member) {
@@ -13,7 +13,7 @@ namespace DevExtreme.Declarations.IntegrityValidator.Rules {
             if (!member.Types?
                 .OfType<Function>()
                 .SelectMany(f => f.ReturnTypes)
-                .NoneOrNull(i => i.Type == DataTypeName.Unknown)
+                .NoneOrNull(t => t is Promise p && p.ItemTypes?.Any(i => i.Type == DataTypeName.Unknown) == true)
                 ?? false)
                 Log.Error($"Functions return Promise of unknown type:\n{member.GetFullName(".")}. Try adding @docid tag to the type.");
         }

@@ -72,6 +72,7 @@ namespace DocTools.Tests {
             var both = new HierarchicalMember { InternalName = "items", Types = new DataType[] { new DataTypes.MemberRef(item), new DataTypes.Array(new DataTypes.MemberRef(item)) } };
             Assert.Equal((item, false), Assert.Single(Discoverer.GetPossibleComplexProps(single)));
             Assert.Equal((item, true), Assert.Single(Discoverer.GetPossibleComplexProps(both)));
+            Assert.True(ComplexPropExporter.BuildComplexPropsUnion(new[] { new ComplexPropDescr { BaseName = "label" }, new ComplexPropDescr { BaseName = "label" } }).CloneWithoutRefs().IsUnion);
 
             var options = new HierarchicalMember { InternalName = "dxBoxOptions" };
             var widget = new WidgetMember(null) { InternalName = "dxBox", OptionsMember = options };

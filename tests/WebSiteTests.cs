@@ -88,6 +88,17 @@ namespace DocTools.Tests {
         }
 
         [Fact]
+        public void ArticlesWithoutFilesAreLookedUpToAnEnd() {
+            using var tree = new TempTree(
+                ("maps/JS-ApiReference.xml", "<articles><article id=\"UI Components/dxBox\"><article id=\"UI Components/dxBox/Configuration\" /></article><article id=\"UI Components/dxList\" file=\"api-reference/dxList/dxList.md\" /></articles>"),
+                ("maps/JS-Howto.xml", "<articles><article id=\"Widgets\" sort=\"1\"><article id=\"Widgets/Box\" sort=\"1\" /></article></articles>"));
+            DevExtreme.WebSite.LinksConverter.ArticleHelper.ArticlesProvider.Initialize(tree["maps"], new System.IO.Abstractions.FileSystem());
+            var provider = DevExtreme.WebSite.LinksConverter.ArticleHelper.ArticlesProvider.Instance;
+            Assert.Equal("apireference/ui_components/dxlist", Assert.Single(provider.GetArticlesByFile("api-reference/dxList/dxList.md")).Key);
+            Assert.Null(provider.GetPathById("guide/widgets"));
+        }
+
+        [Fact]
         public void ExtraTopicsAreWrittenOnceAndStaleOnesRemoved() {
             using var tree = DocsTree();
             tree.Write(Box + "1 Configuration/staleRender.md", "---\nid: dxBox.Options.staleRender\ngenerated: true\n---\n");

@@ -58,7 +58,7 @@ namespace DevExtreme.Topics.Validation
 			// Paths are made relative to DocsPath, forward-slashed and lower-cased to match how
 			// ValidateImages normalizes links. For example, "<docs>\images\Grid\A.PNG" becomes
 			// "images/grid/a.png".
-			return this._io.Directory.GetFiles(path, string.Empty, SearchOption.AllDirectories)
+			return this._io.Directory.GetFiles(path, "*", SearchOption.AllDirectories)
 										.Select(imagePath => imagePath.Replace(DocsPath, string.Empty).TrimStart(Path.DirectorySeparatorChar).Replace('\\', '/').ToLowerInvariant())
 										.ToArray();
 		}

@@ -128,9 +128,9 @@ namespace DevExtreme.Topics.ExtraFilesGenerator {
 
             string link = $"{linkPrefix}/{version}/ApiReference/{memberLinkId}";
             if (!item.HasRootFile) {
-                // Replaces every occurrence of the name in the link, so a name that also appears
-                // earlier in the path gets a "#" there too.
-                link = link.Replace(item.Name, "#" + item.Name);
+                // Only the last occurrence of the name, the link's last segment, becomes an anchor.
+                var nameIndex = link.LastIndexOf(item.Name);
+                if (nameIndex >= 0) link = link.Insert(nameIndex, "#");
             }
 
             result.Append("<a href=\"" + link + "\">" + item.Name + "</a>");

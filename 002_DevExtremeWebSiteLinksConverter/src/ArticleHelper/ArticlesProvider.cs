@@ -43,16 +43,15 @@ namespace DevExtreme.WebSite.LinksConverter.ArticleHelper
 
         private string GetChildFileByHowto(string articleId)
         {
-            // Takes the first article whose id contains the given id as a substring, so the match
-            // depends on dictionary order and may hit an unrelated id.
+            // Takes the first other article whose id contains the given id as a substring, so the
+            // match depends on dictionary order and may hit an unrelated id.
             var parentArticle = Articles
-                .Where(a => a.Value.Id.Contains(articleId))
+                .Where(a => a.Value.Id != articleId && a.Value.Id.Contains(articleId))
                 .FirstOrDefault().Value;
             if (parentArticle == null) return null;
 
             if (!string.IsNullOrEmpty(parentArticle.Files)) return parentArticle.Files;
-            // Recurses with the found article's own id, which contains itself; if that article has
-            // no files it keeps matching the same article and never ends.
+            // Recurses with the found article's id, which is longer each time, so the search ends.
             return GetChildFileByHowto(parentArticle.Id);
         }
 
@@ -121,8 +120,8 @@ namespace DevExtreme.WebSite.LinksConverter.ArticleHelper
                 {
                     var id = GetAttrByName(xarticle, XML_ATTR_ID).ToLower();
                     // With no file attribute, takes the first file found by walking down the first
-                    // child article chain.
-                    var file = GetAttrByName(xarticle, XML_ATTR_FILE) ?? GetChildPath(xarticle);
+                    // child article chain, or none.
+                    var file = GetAttrByName(xarticle, XML_ATTR_FILE) ?? GetChildPath(xarticle) ?? String.Empty;
 
                     var articleId = MinifyId(id);
                     articles.Add(new Article(articleId, file, articleType, null));

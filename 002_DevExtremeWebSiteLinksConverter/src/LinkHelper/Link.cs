@@ -46,8 +46,8 @@ namespace DevExtreme.WebSite.LinksConverter.LinkHelper
             var siteLink = SiteLink.TrimStart('/');
             if (siteLink.StartsWith("http://"))
             {
-                // Replaces every "http" in the link, not only the scheme prefix.
-                siteLinkConverted = SiteLink.Replace("http", "https");
+                // Replaces only the scheme prefix.
+                siteLinkConverted = Regex.Replace(SiteLink, "^(/*)http:", "$1https:");
             }
             else if (siteLink.StartsWith("Content"))
             {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace DevExtreme.WebSite.LinksConverter.LinkHelper.Convert
 {
@@ -252,14 +253,14 @@ namespace DevExtreme.WebSite.LinksConverter.LinkHelper.Convert
             return path.Replace(DIR_PATH, string.Empty);
         }
 
-        // Root file name == parent directory name
-        // "/core/core.md" -> "/core/"
+        // Root file name == parent directory name, with or without its order prefix
+        // "/core/core.md" -> "/core/", "/3 Methods/Methods.md" -> "/3 Methods/"
         static string RemoveRootFile(string path)
         {
             string dirPath = Path.GetDirectoryName(path);
             string fileName = Path.GetFileNameWithoutExtension(path);
 
-            if (dirPath.EndsWith(fileName))
+            if (Regex.IsMatch(Path.GetFileName(dirPath), @"^([a-z]{0,2}\d{0,3}\s)?" + Regex.Escape(fileName) + "$"))
             {
                 return dirPath;
             }

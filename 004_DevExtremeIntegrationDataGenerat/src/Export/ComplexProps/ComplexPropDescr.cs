@@ -113,6 +113,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
                 HasNameCollision = HasNameCollision,
                 IsCollectionItem = IsCollectionItem,
                 IsTopOwner = IsTopOwner,
+                IsUnion = IsUnion,
                 PredefinedProps = PredefinedProps?.ToDictionary(p => p.Key, p => p.Value),
                 Props = Props?.ToArray(),
                 Templates = Templates?.ToArray(),

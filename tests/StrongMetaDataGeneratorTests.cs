@@ -63,6 +63,7 @@ namespace DocTools.Tests {
             var element = importer.Build("container", "dxBox.container", new DataType[] { DataTypes.String, DataTypes.HTMLElement, DataTypes.Null }, null, false);
             Assert.Equal(new[] { "jquery", "null" }, element.PrimitiveTypes);
             Assert.Equal("int32", Assert.Single(importer.Build("pageIndex", "dxBox.pageIndex", new[] { DataTypes.Number }, null, false).Types).Name);
+            Assert.Equal("any", Assert.Single(importer.Build("style", "dxBox.style", new[] { new DataType("CssObject", DataTypeName.CssObject) }, null, false).Types).Name);
             Assert.Throws<Exception>(() => importer.Build("x", "dxBox.x", new DataType[] { new DataTypes.Unknown("Mystery") }, null, false));
         }
 
@@ -80,6 +81,10 @@ namespace DocTools.Tests {
             var mismatch = Registry();
             mismatch.AddDeclaredEnum("Mode", new StrongEnumInfo { Items = new StrongEnumItemInfo[] { "a" } });
             Assert.Throws<Exception>(() => mismatch.GetKnownEnums());
+
+            var loose = Registry();
+            loose.AddRule("Loose", new EnumsRegistry.Rule { Options = new[] { "dxBox.loose" } });
+            Assert.Null(loose.GetKnownEnums()["Loose"].Items);
         }
 
         [Fact]

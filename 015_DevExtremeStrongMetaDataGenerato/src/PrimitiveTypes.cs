@@ -43,16 +43,15 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 case DataTypeName.Boolean:
                 case DataTypeName.True:
                 case DataTypeName.False:
-                // Style and CSS object types are emitted as bool, not as an object type.
-                case DataTypeName.Style:
-                case DataTypeName.CssObject:
                     return BOOL;
                 case DataTypeName.Getter:
                     return GETTER;
                 case DataTypeName.RegExp:
                     return REGEX;
-                // Composite and function-capable types carry no single primitive shape, so they
-                // are emitted as any.
+                // Composite, function-capable and object types, style and CSS objects among them,
+                // carry no single primitive shape, so they are emitted as any.
+                case DataTypeName.Style:
+                case DataTypeName.CssObject:
                 case DataTypeName.Union:
                 case DataTypeName.Array:
                 case DataTypeName.StringOrFunction:

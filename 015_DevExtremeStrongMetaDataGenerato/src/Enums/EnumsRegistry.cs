@@ -219,7 +219,8 @@ namespace DevExtreme.StrongMetaDataGenerator.Enums {
         public static void ProcessRenamings(string enumName, StrongEnumInfo enumInfo, IRenamer renamer) {
             var duplicates = new List<string>();
 
-            foreach (var item in enumInfo.Items) {
+            // An enum registered without items has nothing to rename.
+            foreach (var item in enumInfo.Items ?? Enumerable.Empty<StrongEnumItemInfo>()) {
                 var replaced = renamer.Process(enumName, item.Name);
 
                 if (enumInfo.Renamings?.ContainsKey(item.Name) ?? false) {

@@ -133,13 +133,14 @@ namespace DocTools.Tests {
             var resolver = new DescriptionInheritanceResolver();
             resolver.Register(grandBase, new Dictionary<string, string> { ["shortDescription"] = "From A.", ["param(e).description"] = "E of A.", ["fullDescription"] = "Full A." });
             resolver.Register(emptyBase, new Dictionary<string, string> { ["shortDescription"] = "", ["param(e).description"] = "" });
-            resolver.Register(own, new Dictionary<string, string> { ["shortDescription"] = "", ["param(e).description"] = "E of C.", ["fullDescription"] = "", ["field(x).deprecated"] = "Use y." });
+            resolver.Register(own, new Dictionary<string, string> { ["shortDescription"] = "", ["param(e).description"] = "E of C.", ["fullDescription"] = "", ["field(x).deprecated"] = "Use y.", ["field(x).description"] = "" });
 
             var resolved = resolver.ResolveDescriptions(own).ToDictionary(p => p.Name, p => p.Value);
             Assert.Equal("From A.", resolved["shortDescription"]);
             Assert.Equal("E of C.", resolved["param(e).description"]);
             Assert.False(resolved.ContainsKey("fullDescription"));
             Assert.Equal("Use y.", resolved["field(x).deprecated"]);
+            Assert.Equal("", resolved["field(x).description"]);
         }
 
         [Fact]

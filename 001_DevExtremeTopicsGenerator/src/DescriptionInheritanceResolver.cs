@@ -45,8 +45,8 @@ namespace DevExtreme.Topics.Generator {
 
         string GetActualDescription(HierarchicalMember member, string attrName, string attrValue = null) {
             // Base members are looked up by full name, so every base must be registered first or
-            // the lookup throws.
-            var foundDescription = attrValue ?? _descriptionAttributes[member.GetFullName(".")][attrName];
+            // the lookup throws; a base without the attribute gives null and is skipped.
+            var foundDescription = attrValue ?? _descriptionAttributes[member.GetFullName(".")].GetValueOrDefault(attrName);
 
             // The first non-empty base value, searched depth-first in BaseMembers order, wins. If
             // none is found, the empty string is kept.

@@ -52,9 +52,10 @@ namespace DevExtreme.Topics.Generator {
                 descriptions.Add(key, attrs);
             }
 
-            // Members with no attributes are dropped. The rest are sorted case-insensitively for
-            // stable output.
+            // Null notes are left out, and members with no attributes are dropped. The rest are
+            // sorted case-insensitively for stable output.
             return descriptions
+                .Select(d => KeyValuePair.Create(d.Key, d.Value.Where(a => a.Value != null).ToDictionary()))
                 .Where(d => d.Value.Count > 0)
                 .OrderBy(d => d.Key, StringComparer.OrdinalIgnoreCase)
                 .ToDictionary();
@@ -173,7 +174,6 @@ namespace DevExtreme.Topics.Generator {
 
         public void GenerateDescriptionsFile() {
             var descriptions = GetDescriptions(_topics);
-            // Null notes are left out of the JSON rather than written as null.
             _io.File.WriteAllText(_descriptionsFileName, JsonConvert.SerializeObject(descriptions, new JsonSerializerSettings {
                     TypeNameHandling = TypeNameHandling.Auto,
                     Formatting = Formatting.Indented,

@@ -97,8 +97,7 @@ namespace DevExtreme.Topics.Generator {
             var files = _io.Directory.GetFiles(_modulesGuide, "*", SearchOption.AllDirectories);
             Log.Readme("## Empty modules");
             foreach(var file in files) {
-                // FileInfo reads the real disk and bypasses the IFileSystem abstraction.
-                if(new FileInfo(file).Length == 0) {
+                if(_io.FileInfo.New(file).Length == 0) {
                     Log.Readme("- " + GetModuleFromFileName(file));
                 }
             }

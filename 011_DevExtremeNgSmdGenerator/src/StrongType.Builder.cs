@@ -117,7 +117,7 @@ namespace DevExtreme.NgSmdGenerator {
                 // Matched by substring, case-insensitively, so "DataSource", "PivotGridDataSource"
                 // and "DataSourceOptions" all qualify; such options are not treated as collections
                 // and keep no option types.
-                if(types.Any(m => m.TypeName.ToLower().Contains("datasource"))) {
+                if(DataTypes.HasDataSourceType(types)) {
                     foundOptionTypes.Clear();
 
                     result.IsDataSource = true;

@@ -137,13 +137,13 @@ namespace DevExtreme.Infrastructure.Cli {
 
         public string SearchPattern(bool required = true) {
             const string key = "search-pattern";
-            var path = ReadArg(key, "search pattern", required);
-            if(String.IsNullOrEmpty(path)) {
+            var pattern = ReadArg(key, "search pattern", required);
+            if(String.IsNullOrEmpty(pattern)) {
                 // An empty pattern means all files.
                 return "*";
             }
 
-            return path;
+            return pattern;
         }
 
         public string TargetPath(bool required = true) {
@@ -185,23 +185,23 @@ namespace DevExtreme.Infrastructure.Cli {
 
         public string Version(bool required = true) {
             const string key = "version";
-            var path = ReadArg(key, "the version to be written in xml", required);
-            if(String.IsNullOrEmpty(path)) {
+            var version = ReadArg(key, "the version to be written in xml", required);
+            if(String.IsNullOrEmpty(version)) {
                 return null;
             }
             
-            return path;
+            return version;
         }
 
         public bool Validation(bool required = true) {
             const string key = "validation";
-            var path = ReadArg(key, "specifies verification, not file replacement", required);
-            if(String.IsNullOrEmpty(path)) {
+            var value = ReadArg(key, "specifies verification, not file replacement", required);
+            if(String.IsNullOrEmpty(value)) {
                 return false;
             }
 
             // Only the exact lowercase text "true" enables validation. "True" or "1" give false.
-            return path.Equals("true");
+            return value.Equals("true");
         }
 
         /// <summary>
@@ -210,12 +210,12 @@ namespace DevExtreme.Infrastructure.Cli {
         /// </summary>
         public Regex Exclude() {
             const string key = "exclude";
-            var path = ReadArg(key);
-            if(String.IsNullOrEmpty(path)) {
+            var pattern = ReadArg(key);
+            if(String.IsNullOrEmpty(pattern)) {
                 return null;
             }
 
-            return new Regex(path);
+            return new Regex(pattern);
         }
 
         public string ApiReferenceDir(bool required = true) {

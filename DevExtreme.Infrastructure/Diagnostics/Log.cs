@@ -42,7 +42,7 @@ namespace DevExtreme.Infrastructure.Diagnostics {
             ForegroundColor = ConsoleOutputColor.Green
         };
 
-        static readonly ConsoleWordHighlightingRule highlightRuleSuccses = new ConsoleWordHighlightingRule {
+        static readonly ConsoleWordHighlightingRule highlightRuleSuccess = new ConsoleWordHighlightingRule {
             Text = "success",
             WholeWords = true,
             IgnoreCase = true,
@@ -66,7 +66,7 @@ namespace DevExtreme.Infrastructure.Diagnostics {
         static readonly ColoredConsoleTarget logConsole = new ColoredConsoleTarget("logconsole") {
             Layout = "[${processtime}] ${message}${onexception:${newline}${exception:format=tostring}}",
             WordHighlightingRules = {
-                highlightRuleSuccses, highlightRuleSucceeded, highlightRuleFail, highlightRuleFailed
+                highlightRuleSuccess, highlightRuleSucceeded, highlightRuleFail, highlightRuleFailed
             },
             RowHighlightingRules = { highlightRuleWarn, highlightRuleError, highlightRuleFatal }
         };

@@ -23,9 +23,7 @@ namespace DevExtreme.Infrastructure.Diagnostics {
             // Because "\s" also matches newlines, in Multiline mode blank lines inside the snippet
             // are removed as well.
             var regex = new Regex(@"^\s*", RegexOptions.Multiline);
-            var unindented = regex.Replace(trimmed, string.Empty);
-
-            return unindented;
+            return regex.Replace(trimmed, string.Empty);
         }
 
         public string GetSource(IEnumerable<FileLocation> sourceLocations) {

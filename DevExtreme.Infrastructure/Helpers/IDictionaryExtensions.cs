@@ -16,16 +16,16 @@ namespace DevExtreme.Infrastructure.Helpers
         {
             // Materialized first, because removing entries while enumerating the dictionary would
             // throw.
-            var keys = dictionary
+            var entries = dictionary
                 .Where(e => e.Value.Equals(value))
                 .ToArray();
-            if(keys.Length == 0)
+            if(entries.Length == 0)
             {
                 return;
             }
-            foreach(var key in keys)
+            foreach(var entry in entries)
             {
-                dictionary.Remove(key.Key);
+                dictionary.Remove(entry.Key);
             }
         }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace DevExtreme.Infrastructure.Helpers {
     public static class VisitingHelper {
-        public delegate void ProcessingDelegate<TMember, TParam>(TMember member, Action<IEnumerable<TMember>, TParam> vizitingDelegate, TParam param);
+        public delegate void ProcessingDelegate<TMember, TParam>(TMember member, Action<IEnumerable<TMember>, TParam> visitingDelegate, TParam param);
 
         /// <summary>
         /// Walks members depth-first; the process delegate decides which linked items to visit next

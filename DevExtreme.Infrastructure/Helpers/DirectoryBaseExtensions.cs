@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace DevExtreme.Infrastructure.Helpers
 {
-    public static class DirectoryBaseExtesions
+    public static class DirectoryBaseExtensions
     {
         public static IEnumerable<string> EnumerateFiles(this IDirectory directory, string path, string searchPattern, SearchOption searchOption, Regex exclude)
         {

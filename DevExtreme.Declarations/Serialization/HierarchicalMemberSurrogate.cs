@@ -149,8 +149,8 @@ namespace DevExtreme.Declarations.Serialization {
         public EnumMemberSpecData EnumMemberData { get; set; }
         public WidgetMemberSpecData WidgetMemberData { get; set; }
 
-        public HierarchicalMemberSurrogate(SurrogateManager resolver) {
-            this._manager = resolver;
+        public HierarchicalMemberSurrogate(SurrogateManager manager) {
+            this._manager = manager;
         }
 
         private class InlneObjectSurrogate : DataType {
@@ -286,17 +286,17 @@ namespace DevExtreme.Declarations.Serialization {
                 );
             } else if (dataType is EventTypeSurrogate eventTy) {
                 return new DataTypes.EventType(
-                    (dataType as EventTypeSurrogate).Params.Select(
+                    eventTy.Params.Select(
                         p => new DataTypes.Function.Parameter(p.Name, p.Type.Select(UnwrapDataType).ToArray(), p.Description)
                     ).ToArray()
                 );
             } else if (dataType is ArraySurrogate arrTy) {
                 return new DataTypes.Array(
-                   (dataType as ArraySurrogate).ItemTypes.Select(UnwrapDataType).ToArray()
+                   arrTy.ItemTypes.Select(UnwrapDataType).ToArray()
                 );
             } else if (dataType is PromiseSurrogate promTy) {
                 return new DataTypes.Promise(
-                    (dataType as PromiseSurrogate).ItemTypes.Select(UnwrapDataType).ToArray()
+                    promTy.ItemTypes.Select(UnwrapDataType).ToArray()
                 );
             } else if (dataType is InlneObjectSurrogate inlineObj) {
                 return new DataTypes.InlineObject(
@@ -346,12 +346,12 @@ namespace DevExtreme.Declarations.Serialization {
                 return new PromiseSurrogate {
                     ItemTypes = promType.ItemTypes.Select(WrapDataType).ToArray()
                 };
-            } else if (dataType is DataTypes.InlineObject inlineObjct) {
+            } else if (dataType is DataTypes.InlineObject inlineObject) {
                 // BaseType is stored without wrapping, so it must not itself hold a member
                 // reference.
                 return new InlneObjectSurrogate {
-                    BaseType = inlineObjct.BaseType,
-                    Fields = inlineObjct.Fields.Select(f =>
+                    BaseType = inlineObject.BaseType,
+                    Fields = inlineObject.Fields.Select(f =>
                          new InlneObjectFieldSurrogate {
                              Name = f.Name,
                              Types = f.Types.Select(WrapDataType).ToArray(),

@@ -42,8 +42,7 @@ namespace DevExtreme.Declarations.Serialization
                 Converters = new[] { new StringEnumConverter() }
             };
 
-            var result = JsonConvert.SerializeObject(container, settings);
-            return result;
+            return JsonConvert.SerializeObject(container, settings);
         }
 
         private static void SortMembers(List<HierarchicalMemberSurrogate> members)
@@ -72,8 +71,8 @@ namespace DevExtreme.Declarations.Serialization
                 Converters = new JsonConverter[] { new SurrogateManager() }
             };
 
-            // SurrogateManager is passed as a converter, presumably so it can build surrogates
-            // through the resolver constructor.
+            // SurrogateManager is passed as a converter, so it creates every surrogate with itself
+            // as the manager.
             var container = JsonConvert.DeserializeObject<Root>(json, settings);
 
             // Unwrap happens only after the whole document is read, so that every member ID has

@@ -51,7 +51,7 @@ namespace DevExtreme.SmdCommon {
                 Register(member);
             }
 
-            PreprocessHelper.NormilizeValidationRuleTypeOptions(memberCollection.RootMembers).ToArray();
+            PreprocessHelper.NormalizeValidationRuleTypeOptions(memberCollection.RootMembers).ToArray();
 
             // Only root members whose dotted full name matches an entry exactly (case-sensitive)
             // are registered.

@@ -147,23 +147,23 @@ namespace DevExtreme.SmdCommon {
         /// Retypes each known validation rule as an array of any value and limits its "type" option
         /// to the rule names. Example: "StringLengthRule" becomes "stringLength".
         /// </summary>
-        public static IEnumerable<HierarchicalMember> NormilizeValidationRuleTypeOptions(IEnumerable<HierarchicalMember> rootMember) {
+        public static IEnumerable<HierarchicalMember> NormalizeValidationRuleTypeOptions(IEnumerable<HierarchicalMember> rootMembers) {
             var acceptableRules = KnownValidationRules
                 .Select(a => a.Replace("Rule", "").ToLowerCamelCase())
                 .Select(m => new AcceptableValue(m, false)).ToArray();
 
-            var validationRuleTypes = rootMember
+            var validationRuleTypes = rootMembers
                 .Where(m => KnownValidationRules.Contains(m.GetFullName(".")));
 
             foreach(var validationRuleType in validationRuleTypes) {
                 validationRuleType.Types = new[] { new DataTypes.Array(DataTypes.Any) };
 
                 // For widget members the nested options come from OptionsMember when present.
-                var typeOption = (validationRuleType as WidgetMember)?.OptionsMember?.NestedMembers
+                var ruleOptions = (validationRuleType as WidgetMember)?.OptionsMember?.NestedMembers
                     ?? validationRuleType.NestedMembers;
 
                 // First throws if a rule has no option named "type".
-                typeOption.Where(a => a.Name == "type").First().AcceptableValues = acceptableRules;
+                ruleOptions.Where(a => a.Name == "type").First().AcceptableValues = acceptableRules;
                 yield return validationRuleType;
             }
         }

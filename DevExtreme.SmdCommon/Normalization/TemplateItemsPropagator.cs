@@ -74,10 +74,10 @@ namespace DevExtreme.SmdCommon.Normalization {
         private static IEnumerable<Target> DiscoverTargets(IReadOnlyCollection<HierarchicalMember> rootMembers) {
             var collectionItemMembers = FindCollectionItems(rootMembers);
 
-            foreach (HierarchicalMember itemMembers in collectionItemMembers) {
+            foreach (HierarchicalMember itemMember in collectionItemMembers) {
                 // The widget is found by stripping "Item" from the item name; Single throws if no
                 // root member or several carry that name.
-                string widgetName = itemMembers.Name.RemoveSuffix("Item");
+                string widgetName = itemMember.Name.RemoveSuffix("Item");
 
                 HierarchicalMember widget = rootMembers.Single(m => m.Name == widgetName);
                 var widgetMember = widget as WidgetMember;
@@ -93,7 +93,7 @@ namespace DevExtreme.SmdCommon.Normalization {
                     widgetMember.OptionsMember.AddNested(itemsMember);
                 }
 
-                yield return new Target(widget, itemMembers, itemsMember);
+                yield return new Target(widget, itemMember, itemsMember);
             }
         }
         

@@ -14,8 +14,7 @@ namespace DevExtreme.Topics
 
         public Dictionary<string, string> TransformAfterParse(Dictionary<string, string> attributes)
         {
-            attributes = SplitCombinedAttributes(attributes);
-            return attributes;
+            return SplitCombinedAttributes(attributes);
         }
         
         public Dictionary<string, string> TransformBeforeGenerate(IDictionary<string, string> attributes)

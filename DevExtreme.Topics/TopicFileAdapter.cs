@@ -56,8 +56,7 @@ namespace DevExtreme.Topics
             FileContent = fileContent;
             // Parse order is captured here so regenerated files keep their original attribute
             // order.
-            var keysArray = attributes?.Keys.ToArray();
-            _sortedKeys = keysArray ?? EmptyKeysList;
+            _sortedKeys = attributes?.Keys.ToArray() ?? EmptyKeysList;
         }
 
         public void SaveFile(IFileSystem io)

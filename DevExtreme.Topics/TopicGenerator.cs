@@ -23,7 +23,7 @@ namespace DevExtreme.Topics
 
             foreach (var key in attributes.Keys)
             {
-                if (key == "fullDescription")
+                if (key == TopicAdapterConstants.FULL_DESCRIPTION_KEY)
                 {
                     fullDescription = attributes[key];
                 }
@@ -55,7 +55,7 @@ namespace DevExtreme.Topics
             }
 
             var headerSourceText = new StringBuilder();
-            headerSourceText.AppendLine(TopicAdapterContants.HORIZONTAL_LINE);
+            headerSourceText.AppendLine(TopicAdapterConstants.HORIZONTAL_LINE);
 
             foreach (var attribute in attributes)
             {
@@ -66,7 +66,7 @@ namespace DevExtreme.Topics
                 headerSourceText.AppendLine(attribute.Key + ": " + value);
             }
 
-            headerSourceText.AppendLine(TopicAdapterContants.HORIZONTAL_LINE);
+            headerSourceText.AppendLine(TopicAdapterConstants.HORIZONTAL_LINE);
             return headerSourceText.ToString();
         }
 
@@ -78,7 +78,7 @@ namespace DevExtreme.Topics
             }
 
             var attrSourceText = new StringBuilder();
-            attrSourceText.AppendLine(TopicAdapterContants.HORIZONTAL_LINE);
+            attrSourceText.AppendLine(TopicAdapterConstants.HORIZONTAL_LINE);
             foreach (var attribute in attributes)
             {
                 attrSourceText.AppendLine("##### " + Patches.ConvertOptionsTypesRefsInAttrKey(attribute.Key));
@@ -90,7 +90,7 @@ namespace DevExtreme.Topics
                 }
                 attrSourceText.AppendLine();
             }
-            attrSourceText.AppendLine(TopicAdapterContants.HORIZONTAL_LINE);
+            attrSourceText.AppendLine(TopicAdapterConstants.HORIZONTAL_LINE);
 
             return attrSourceText.ToString();
 

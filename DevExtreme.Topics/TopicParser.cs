@@ -31,7 +31,7 @@ namespace DevExtreme.Topics
             // round-trip without one.
             if (!string.IsNullOrEmpty(fullDescription.Trim()))
             {
-                attributes["fullDescription"] = fullDescription;
+                attributes[TopicAdapterConstants.FULL_DESCRIPTION_KEY] = fullDescription;
             }
 
             return new AttributeTransformer().TransformAfterParse(attributes);
@@ -70,7 +70,7 @@ namespace DevExtreme.Topics
 
         private (string section, string remainder) GetSection(string text)
         {
-            var firstSectionParts = text.Split(new string[] { TopicAdapterContants.HORIZONTAL_LINE }, StringSplitOptions.None);
+            var firstSectionParts = text.Split(new string[] { TopicAdapterConstants.HORIZONTAL_LINE }, StringSplitOptions.None);
             // Needs at least two separators with only whitespace before the first; for
             // "\n---\nA\n---\nB" the parts are "\n", "\nA\n", "\nB".
             if (string.IsNullOrEmpty(firstSectionParts[0].Trim()) && firstSectionParts.Length > 2)
@@ -79,7 +79,7 @@ namespace DevExtreme.Topics
                 // attribute sections.
                 return Patches.IsApproachSection(firstSectionParts[1])
                     ? (section: null, remainder: text)
-                    : (section: firstSectionParts[1].Trim(), remainder: TrimFirstLineBreak(text.Substring(firstSectionParts[0].Length + firstSectionParts[1].Length + 2 * TopicAdapterContants.HORIZONTAL_LINE.Length)));
+                    : (section: firstSectionParts[1].Trim(), remainder: TrimFirstLineBreak(text.Substring(firstSectionParts[0].Length + firstSectionParts[1].Length + 2 * TopicAdapterConstants.HORIZONTAL_LINE.Length)));
             }
             return (section: null, remainder: text);
         }

@@ -13,8 +13,8 @@ namespace DevExtreme.Topics.SectionParsing
         /// An empty delimiter means attributes are separated only by the "\n" prefix added by
         /// SectionParser.
         /// </summary>
-        protected override string AttrDelimeiter => "";
+        protected override string AttrDelimiter => "";
 
-        protected override string AttrNameDelimeiter => ":";
+        protected override string AttrNameDelimiter => ":";
     }
 }

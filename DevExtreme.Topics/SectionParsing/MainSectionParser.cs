@@ -9,11 +9,11 @@ namespace DevExtreme.Topics.SectionParsing
 
         protected override string ProcessAttrValue(string value) => value.Trim();
 
-        protected override string AttrDelimeiter => "##### ";
+        protected override string AttrDelimiter => "##### ";
 
         /// <summary>
         /// The heading name runs up to the end of its line.
         /// </summary>
-        protected override string AttrNameDelimeiter => "\n";
+        protected override string AttrNameDelimiter => "\n";
     }
 }

@@ -11,8 +11,8 @@ namespace DevExtreme.Topics.SectionParsing
     {
         protected abstract string ProcessAttrName(string name);
         protected abstract string ProcessAttrValue(string value);
-        protected abstract string AttrDelimeiter { get; }
-        protected abstract string AttrNameDelimeiter { get; }
+        protected abstract string AttrDelimiter { get; }
+        protected abstract string AttrNameDelimiter { get; }
         
         public Dictionary<string, string> GetSectionAttrs(string sectionText)
         {
@@ -28,7 +28,7 @@ namespace DevExtreme.Topics.SectionParsing
             }
             // Steps past the first delimiter, which is searched for without a line break; with an
             // empty delimiter this adds 0.
-            currentPos += AttrDelimeiter.Length;
+            currentPos += AttrDelimiter.Length;
             
             var result = new List<KeyValuePair<string, string>>();
             while (currentPos != -1)
@@ -47,7 +47,7 @@ namespace DevExtreme.Topics.SectionParsing
 
         private KeyValuePair<string, string> GetNextAttr(string sectionText, ref int currentPos)
         {
-            int nextNameDelimiter = FindNextAttrNameDelemiter(sectionText, currentPos);
+            int nextNameDelimiter = FindNextAttrNameDelimiter(sectionText, currentPos);
 
             string attrName;
             string attrValue = "";
@@ -61,7 +61,7 @@ namespace DevExtreme.Topics.SectionParsing
             else
             {
                 attrName = sectionText.Substring(currentPos, nextNameDelimiter - currentPos);
-                currentPos = nextNameDelimiter + AttrNameDelimeiter.Length;
+                currentPos = nextNameDelimiter + AttrNameDelimiter.Length;
 
                 int nextAttrDelimiter = FindNextAttrDelimiter(sectionText, currentPos);
                 if (nextAttrDelimiter == -1)
@@ -82,7 +82,7 @@ namespace DevExtreme.Topics.SectionParsing
         {
             // After the start, delimiters must begin a new line, so "##### " inside a line does
             // not start a new attribute.
-            var delimiter = currentPos == 0 ? AttrDelimeiter : "\n" + AttrDelimeiter;
+            var delimiter = currentPos == 0 ? AttrDelimiter : "\n" + AttrDelimiter;
             if (delimiter == "")
             {
                 // With an empty delimiter the match is immediate, so every position counts as a
@@ -98,11 +98,11 @@ namespace DevExtreme.Topics.SectionParsing
             return text.IndexOf(delimiter, currentPos);
         }
 
-        private int FindNextAttrNameDelemiter(string text, int currentPos)
+        private int FindNextAttrNameDelimiter(string text, int currentPos)
         {
-            return FindNextDelimiter(text, currentPos, AttrNameDelimeiter);            
+            return FindNextDelimiter(text, currentPos, AttrNameDelimiter);            
         }
 
-        private string GetAttrDelimiter(int currentPos) => currentPos == 0 ? AttrDelimeiter : "\n" + AttrDelimeiter;
+        private string GetAttrDelimiter(int currentPos) => currentPos == 0 ? AttrDelimiter : "\n" + AttrDelimiter;
     }
 }

@@ -3,7 +3,7 @@ namespace DevExtreme.Topics
     /// <summary>
     /// Shared markers of the topic file format.
     /// </summary>
-    public class TopicAdapterContants
+    public class TopicAdapterConstants
     {
         public const string FULL_DESCRIPTION_KEY = "fullDescription";
         /// <summary>

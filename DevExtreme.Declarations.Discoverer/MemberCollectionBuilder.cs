@@ -19,10 +19,9 @@ namespace DevExtreme.Declarations.Discoverer {
         }
         
         /// <summary>
-        /// The returned tuple names are the reverse of its contents: RootMembers holds every member
-        /// and AllMembers holds only the top-level ones.
+        /// Returns every member, then only the top-level ones.
         /// </summary>
-        public (IReadOnlyCollection<HierarchicalMember> RootMembers, IReadOnlyCollection<HierarchicalMember> AllMembers) ResolveReferences() {
+        public (IReadOnlyCollection<HierarchicalMember> AllMembers, IReadOnlyCollection<HierarchicalMember> RootMembers) ResolveReferences() {
             var (topMembers, allMembers) = _treeBuilder.Build();
             SetMissingFileNamespaces(topMembers);
             // ToDictionary throws if two members share a full dotted name, so every tree path must

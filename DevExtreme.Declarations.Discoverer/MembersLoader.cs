@@ -134,15 +134,13 @@ namespace DevExtreme.Declarations.Discoverer {
                 builder.Register(enumMember, enumMember.DocID.Parts);
             }
             
-            var (topMembers, allMembers) = builder.ResolveReferences();
+            var (allMembers, rootMembers) = builder.ResolveReferences();
 
             Log.Info("Applying post-building modifications (namespaces and categories)...");
-            SetMissingNamespaces(topMembers);
-            Log.Info($"Total members built: {topMembers.Count} ({allMembers.Count} root members)");
+            SetMissingNamespaces(allMembers);
+            Log.Info($"Total members built: {allMembers.Count} ({rootMembers.Count} root members)");
 
-            // The constructor takes allMembers first, so this call puts the top members in
-            // AllMembers and every member in RootMembers.
-            return new LoadResult(topMembers, allMembers);
+            return new LoadResult(allMembers, rootMembers);
         }
         
         private (HierarchicalMember member, PartedString regName) ParseMember(MemberMeta rawMeta) {

@@ -63,12 +63,12 @@ namespace DevExtreme.Declarations.Discoverer {
 
         public static (HierarchicalMemberCollection members, IReadOnlyDictionary<string, TypeMeta> types) Discover(ServiceProvider services) {
             var membersLoader = services.GetService<MembersLoader>();
-            var eventsCreator = new EventNormalizer();
+            var eventNormalizer = new EventNormalizer();
             var rawMetaProvider = services.GetService<IRawMetaProvider>();
 
             // Each member that is loaded has its events type unified before any later step sees
             // it.
-            membersLoader.OnMemberAdded += (member, location) => eventsCreator.UnifyEventsType(member);
+            membersLoader.OnMemberAdded += (member, regName) => eventNormalizer.UnifyEventsType(member);
             // Members named "Utils" must not be replaced by a later definition of the same name.
             membersLoader.ProtectedFromOverwriting = new[] { "Utils" };
 
@@ -126,8 +126,7 @@ namespace DevExtreme.Declarations.Discoverer {
             Log.Debug($"Saving {outputFile}");
 
             try {
-                var finalMembers = membersCollection.RootMembers;
-                File.WriteAllText(outputFile, Serializer.SerializeMembers(finalMembers, types, scriptsRevision, toolsVersion));
+                File.WriteAllText(outputFile, Serializer.SerializeMembers(membersCollection.RootMembers, types, scriptsRevision, toolsVersion));
                 Log.Debug($"Members discovered in JS: {membersCollection.AllMembers.Count}");
                 Log.Info($"Result saved to {outputFile}");
             }

@@ -126,13 +126,13 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
 
             // A deprecation that points to a replacement in braces is recorded as a replacement
             // only and does not mark the member deprecated; plain text or an empty value does.
-            if (attrs.ContainsKey("deprecated"))
+            if (attrs.ContainsKey(TAG_DEPRECATED))
             {
                 (member.DocAttributes.ReplacementID, member.DocAttributes.ReplacementKind) =
-                    ParseReplacement(attrs["deprecated"]);
+                    ParseReplacement(attrs[TAG_DEPRECATED]);
             }
 
-            if (attrs.ContainsKey("deprecated") &&
+            if (attrs.ContainsKey(TAG_DEPRECATED) &&
                 member.DocAttributes.ReplacementKind != ReplacementKind.Member)
             {
                 member.IsDeprecated = true;
@@ -278,7 +278,7 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
                     {
                         var (name, types, tags) = ParseInlineFieldDeclaration(f.Value);
                         return new DataTypes.InlineObject.Field(name, types,
-                            tags.GetValueOrDefault("deprecated"),
+                            tags.GetValueOrDefault(FLAG_DEPRECATED),
                             tags.ContainsKey(FLAG_READONLY), tags.ContainsKey(FLAG_OPTIONAL));
                     })
                     .ToArray();

@@ -19,7 +19,7 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
             return count == RequiredAttrs.Count || count == 0;
         }
 
-        private void CheckForbiddenAttrs(MultiValueDictionary attrs, FileLocation sourcesLocation)
+        private void CheckForbiddenAttrs(MultiValueDictionary attrs, FileLocation sourceLocation)
         {
             if (ForbiddenAttrs == null || ForbiddenAttrs.Count == 0)
             {
@@ -32,17 +32,17 @@ namespace DevExtreme.Declarations.Discoverer.Parsing {
             if (detected.Length > 1)
             {
                 LogError("Attributes are not supported: " + string.Join(", ", detected.Select(a => $"'{a}'")),
-                    sourcesLocation);
+                    sourceLocation);
             }
 
             if (detected.Length == 1)
             {
-                LogError($"Attribute is not supported: '{detected[0]}'", sourcesLocation);
+                LogError($"Attribute is not supported: '{detected[0]}'", sourceLocation);
             }
         }
 
-        private void LogError(string message, FileLocation sourcesLocation) {
-            Log.Error($"{message}\n\n{sourcesLocation})");
+        private void LogError(string message, FileLocation sourceLocation) {
+            Log.Error($"{message}\n\n{sourceLocation})");
         }
     }
 }

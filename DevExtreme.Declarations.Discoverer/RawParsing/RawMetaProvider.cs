@@ -76,13 +76,12 @@ namespace DevExtreme.Declarations.Discoverer.RawParsing
                 var relFilePath = PathHelper.GetRelativePath(filePath, rootDirPath);
                 var fileNamespace = GetNamespace(rootDirPath, filePath);
                 
-                var result = _attrsDiscoverer.Discover(_io.File.ReadAllText(filePath), relFilePath)
+                return _attrsDiscoverer.Discover(_io.File.ReadAllText(filePath), relFilePath)
                     .Select(e => new MemberMeta(
                         e.attrs, 
                         e.fileLocation,
                         fileNamespace)
                         );
-                return result;
             }
             catch (Exception e)
             {

@@ -6,12 +6,12 @@ namespace DevExtreme.Declarations.Discoverer.Referencing
     internal class RefsRegistry
     {
         private readonly List<(HierarchicalMember member, string parentName)> _baseMembers;
-        private readonly List<(HierarchicalMember member, string parentName)> _replacements;
+        private readonly List<(HierarchicalMember member, string replacementName)> _replacements;
 
         public RefsRegistry()
         {
             _baseMembers = new List<(HierarchicalMember member, string parentName)>();
-            _replacements = new List<(HierarchicalMember member, string parentName)>();
+            _replacements = new List<(HierarchicalMember member, string replacementName)>();
         }
 
         /// <summary>

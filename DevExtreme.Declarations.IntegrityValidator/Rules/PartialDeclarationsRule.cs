@@ -15,10 +15,10 @@ namespace DevExtreme.Declarations.IntegrityValidator.Rules {
         public void Validate(HierarchicalMember member) {
             // True only when no location path ends with "d.ts"; a null location list also gives
             // true.
-            var isDefined = member.SourceLocations?.Any(l => l.FilePath.EndsWith("d.ts")) != true;
+            var hasNoDeclarationFile = member.SourceLocations?.Any(l => l.FilePath.EndsWith("d.ts")) != true;
 
             // A single location, or a null list, is never reported.
-            if (member.SourceLocations?.Count > 1 && !isDefined) {
+            if (member.SourceLocations?.Count > 1 && !hasNoDeclarationFile) {
                 var builder = new StringBuilder();
                 builder.AppendLine($"Partial declarations are not allowed: {member.GetFullName(".")}\n");
                 builder.AppendLine(_sourceProvider.GetSource(member.SourceLocations));

@@ -20,7 +20,7 @@ namespace DevExtreme.IntegrationDataGenerator.Model {
             /// Hashes the same three fields that Equals compares, so equal references share a hash.
             /// </summary>
             public int GetHashCode(ComponentRef obj) =>
-                (int)HashCode
+                HashCode
                     .Of(obj.ComponentName)
                     .And(obj.OptionName)
                     .And(obj.IsCollectionItem);

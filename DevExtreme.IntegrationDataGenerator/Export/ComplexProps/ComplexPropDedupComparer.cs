@@ -67,7 +67,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
         /// Acceptable values are hashed in order, matching the ordered comparison in AreEqualTypes.
         /// </summary>
         private static int GetTypeHashCode(TypeDescr typeDescr) {
-            return (int) HashCode.Of(typeDescr.Type)
+            return HashCode.Of(typeDescr.Type)
                 .AndEach<string>(typeDescr.AcceptableValues);
         }
 

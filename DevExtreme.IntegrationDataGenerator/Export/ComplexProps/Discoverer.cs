@@ -25,7 +25,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
             // owner of its children.
             VisitingHelper.Visit<HierarchicalMember, ComplexPropDescr>(
                 propMembers,
-                (member, vizit, owner) => {
+                (member, visit, owner) => {
                     if (Config.IsIgnoredComplexOption(member, widgetName)) {
                         return;
                     }
@@ -73,7 +73,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
                             }
 
                             unionMembers.Add(descr);
-                            vizit(nested, descr);
+                            visit(nested, descr);
                         }
 
                         result.AddRange(unionMembers);
@@ -90,7 +90,7 @@ namespace DevExtreme.IntegrationDataGenerator.Export.ComplexProps {
 
                         var descr = createComplexDescr(isCollection, nested);
                         result.Add(descr);
-                        vizit(nested, descr);
+                        visit(nested, descr);
                     }
                 }, rootDescr);
 

@@ -38,12 +38,12 @@ namespace DevExtreme.NgSmdGenerator {
                TemplateItemsPropagator.DenormalizeCollectionItems(members);
                PreprocessHelper.NormalizeFormat(members.AllMembers);
                var extraObjects = new ExtraObjectsProvider(members, ExtraObjectsProvider.KnownExtraObjects);
-               var adapter = new TypeHelper();
+               var typeHelper = new TypeHelper();
                // Any complex type met while building option types is queued as an extra object;
                // this handler must be attached before the widgets are built or their nested types
                // would never be emitted.
-               adapter.OnComplexTypeParsed += extraObjects.Register;
-               var typesBuilder = new StrongType.Builder(adapter);
+               typeHelper.OnComplexTypeParsed += extraObjects.Register;
+               var typesBuilder = new StrongType.Builder(typeHelper);
                var widgets = members.WrappableMembers.ToDictionary(m => m.Name, m => {
                     String[] optionsTypeParams = null;
                     if(m is WidgetMember widget && !String.IsNullOrEmpty(widget.OptionsTypeID)) {

@@ -83,16 +83,16 @@ namespace DevExtreme.NgSmdGenerator {
 
             if(dataType is DataTypes.Promise promise) {
                 // Parsed once, so the event handlers fire once for each item type.
-                var p = promise.ItemTypes
+                var itemTypes = promise.ItemTypes
                     .Select(Parse)
                     .ToArray();
-                if(p.Contains(null))
+                if(itemTypes.Contains(null))
                     return null;
 
-                foreach(var type in p.SelectMany(p => p.PrimitiveTypes))
+                foreach(var type in itemTypes.SelectMany(p => p.PrimitiveTypes))
                     result.ItemPrimitiveTypes.Add(type);
 
-                foreach (var type in p.SelectMany(p => p.ComplexTypes))
+                foreach (var type in itemTypes.SelectMany(p => p.ComplexTypes))
                     result.ItemComplexTypes.Add(type);
                 
                 result.IsPromise = true;

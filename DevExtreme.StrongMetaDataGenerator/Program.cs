@@ -54,13 +54,13 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 declarations,
                 ExtraObjectsProvider.KnownExtraObjects.Concat(new[] { "PivotGridDataSource" }));
 
-            var knownTypesHolder = new TypeImporter(enums);
+            var typeImporter = new TypeImporter(enums);
             // These subscriptions must exist before exporting widgets; references found during
             // export feed the extra-object queue and the enum registry.
-            knownTypesHolder.OnMemberReferenced += refObjectProvider.Register;
-            knownTypesHolder.OnEnumReferenced += enums.AddDeclaredEnum;
+            typeImporter.OnMemberReferenced += refObjectProvider.Register;
+            typeImporter.OnEnumReferenced += enums.AddDeclaredEnum;
 
-            var widgetExporter = new WidgetExporter(knownTypesHolder);
+            var widgetExporter = new WidgetExporter(typeImporter);
             // ToDictionary throws if two wrappable members share a name.
             var widgets = declarations.WrappableMembers.ToDictionary(
                 m => m.Name,
@@ -79,7 +79,7 @@ namespace DevExtreme.StrongMetaDataGenerator {
             // left rather than over a fixed list.
             while(!refObjectProvider.AllProcessed) {
                 var mem = refObjectProvider.Pop();
-                var resultedTypes = knownTypesHolder.Build(
+                var resultedTypes = typeImporter.Build(
                     mem.Name,
                     mem.GetFullName(),
                     mem.ActualTypes,
@@ -90,7 +90,7 @@ namespace DevExtreme.StrongMetaDataGenerator {
                 var name = ExtraObjectsProvider.GetComplexTypeName(mem);
                 auxModels.Add((name, new Container {
                     DocID = mem.GetFullName(),
-                    IsCollection = resultedTypes.IsCollection || knownTypesHolder.IsKnownCollectionType(name),
+                    IsCollection = resultedTypes.IsCollection || typeImporter.IsKnownCollectionType(name),
                     Options = widgetExporter.ExportOptions(mem.GetAllProps(true), mem.GetFullName()),
                     ReplacementID = mem.DocAttributes.ReplacementID
                 }));

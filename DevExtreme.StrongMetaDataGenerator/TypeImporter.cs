@@ -48,17 +48,17 @@ namespace DevExtreme.StrongMetaDataGenerator {
         };
 
         private readonly EnumsRegistry _enums;
-        private readonly HashSet<string> _knownCollectonTypes;
+        private readonly HashSet<string> _knownCollectionTypes;
 
         public TypeImporter(EnumsRegistry enums) {
             _enums = enums;
-            _knownCollectonTypes = new HashSet<string>();
+            _knownCollectionTypes = new HashSet<string>();
         }
 
         public event Action<HierarchicalMember> OnMemberReferenced;
         public event Action<string, EnumMember> OnEnumReferenced;
 
-        public bool IsKnownCollectionType(string name) => _knownCollectonTypes.Contains(name);
+        public bool IsKnownCollectionType(string name) => _knownCollectionTypes.Contains(name);
 
         /// <summary>
         /// Overrides win first, then the data-source special cases, then the general rules. Empty
@@ -313,7 +313,7 @@ namespace DevExtreme.StrongMetaDataGenerator {
                             types.Add(TypeInfo.Complex(complexTypeInArray, true));
                             // Remembered so IsKnownCollectionType can answer for complex types
                             // that appear as array items.
-                            _knownCollectonTypes.Add(complexTypeInArray);
+                            _knownCollectionTypes.Add(complexTypeInArray);
                             continue;
                         }
                     }

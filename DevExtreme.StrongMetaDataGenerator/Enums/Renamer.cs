@@ -7,10 +7,10 @@ namespace DevExtreme.StrongMetaDataGenerator.Enums {
     }
 
     public class Renamer : IRenamer {
-        private readonly IReadOnlyDictionary<string, Dictionary<string, string>> _renamaingGroups;
+        private readonly IReadOnlyDictionary<string, Dictionary<string, string>> _renamingGroups;
 
-        public Renamer(IReadOnlyDictionary<string, Dictionary<string, string>> renamaingGroups) {
-            _renamaingGroups = renamaingGroups;
+        public Renamer(IReadOnlyDictionary<string, Dictionary<string, string>> renamingGroups) {
+            _renamingGroups = renamingGroups;
         }
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace DevExtreme.StrongMetaDataGenerator.Enums {
         public string Process(string enumName, string value) {
             var replaced = value;
 
-            foreach (var renamingGroup in _renamaingGroups) {
+            foreach (var renamingGroup in _renamingGroups) {
                 if (Regex.IsMatch(enumName, "^" + renamingGroup.Key + "$")) {
                     foreach (var renaming in renamingGroup.Value) {
                         replaced = Regex.Replace(replaced, renaming.Key, renaming.Value, RegexOptions.IgnoreCase);

@@ -45,9 +45,7 @@ namespace DevExtreme.Topics.Generator
 
             var formatted = Replace(types);
 
-            var retVal = (formatted, enumItems.Count != 0 ? enumItems.ToArray() : null);
-
-            return retVal;
+            return (formatted, enumItems.Count != 0 ? enumItems.ToArray() : null);
         }
 
         static Declarations.EnumMember.Item FormatItem(EnumMember.Item item, DataType dataType)

@@ -25,7 +25,7 @@ namespace DevExtreme.Topics.Generator {
         private readonly IReadOnlyDictionary<string, TypeMeta> _tsTypes;
         private IUpdateMonitor _updateMonitor;
         private IFileSystem _io;
-        private IPathProvider _PathProvider;
+        private IPathProvider _pathProvider;
         private TopicProvider _topicProvider;
         private readonly IMemberExporter _memberExporter;
         private readonly string[] _attrsRequiredInNewFiles;
@@ -50,7 +50,7 @@ namespace DevExtreme.Topics.Generator {
             _members = generatorFilter != null ? members.Where(generatorFilter).ToArray() : members;
             _tsTypes = tsTypes;
             _io = fileIoProvider;
-            _PathProvider = pathProvider;
+            _pathProvider = pathProvider;
             _memberExporter = memberExporter;
             _topicProvider = topicProvider;
             _descriptionsPath = descriptionsPath;
@@ -68,7 +68,7 @@ namespace DevExtreme.Topics.Generator {
             var inheritResolver = new DescriptionInheritanceResolver();
 
             foreach(var member in _members) {
-                var filePath = _PathProvider.GetPath(member);
+                var filePath = _pathProvider.GetPath(member);
                 // Members without a path get no topic file at all.
                 if(string.IsNullOrEmpty(filePath)) {
                     continue;
@@ -122,7 +122,7 @@ namespace DevExtreme.Topics.Generator {
             // The counters are accumulated by the empty-description checks in the loop above.
             Log.Readme($"\nFound **{Log.countEmptyDescriptions}** empty descriptions in **{Log.countEmptyTopics}** topics");
 
-            EnsureWidgetDirRootTopics(_PathProvider.DirSpecialPaths);
+            EnsureWidgetDirRootTopics(_pathProvider.DirSpecialPaths);
             descrProvider?.GenerateDescriptionsFile();
         }
 

@@ -58,7 +58,7 @@ namespace DevExtreme.Topics.Generator {
             Log.Debug("Process Start");
 
             var moduleChecker = _serviceProvider.GetService<ModuleChecker>();
-            var modulesActions = new ActionsRegistry();
+            var actionsRegistry = new ActionsRegistry();
             var defaultValueMembersRegistrar = new DefaultValueMembersRegistrar();
 
             // Only members with a DocID take part in anything below.
@@ -68,15 +68,15 @@ namespace DevExtreme.Topics.Generator {
             foreach(var member in membersWithIDs) {
                 var dotSeparatedNameParts = MemberNameProvider.BuildRegName(member.DocID, member.Name, member.MemberType);
 
-                modulesActions.Check(member);
+                actionsRegistry.Check(member);
                 defaultValueMembersRegistrar.Check(member, dotSeparatedNameParts);
             }
 
             // This must run after every member is checked so the base members' extra members are
             // complete.
-            modulesActions.CheckBaseMembers();
+            actionsRegistry.CheckBaseMembers();
 
-            var extraMembers = modulesActions.ExtraMembers.Concat(defaultValueMembersRegistrar.ExtraMembers);
+            var extraMembers = actionsRegistry.ExtraMembers.Concat(defaultValueMembersRegistrar.ExtraMembers);
             foreach(var extraMember in extraMembers) {
                 // Extra members are attached to the tree by their DocID prefix before any path
                 // resolution.
@@ -152,7 +152,7 @@ namespace DevExtreme.Topics.Generator {
         private void CheckModules(IEnumerable<HierarchicalMember> members, ModuleChecker moduleChecker) {
             Log.Info("Checking modules");
 
-            Log.Debug($@"= = = = = = = = {"Found modules"} = = = = = = = =");
+            Log.Debug(string.Format(Log.OPEN_TAG, "Found modules"));
             foreach(HierarchicalMember member in members) {
                 // Hidden members do not require a module file.
                 if(member.IsHidden) {
@@ -166,7 +166,7 @@ namespace DevExtreme.Topics.Generator {
                     moduleChecker.AddModule(module);
                 }
             }
-            Log.Debug($@"= = = = = = = = = = = = = = = = = = = = = = =");
+            Log.Debug(Log.CLOSE_TAG);
         }
 
         /// <summary>

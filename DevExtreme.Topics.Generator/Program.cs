@@ -85,10 +85,9 @@ namespace DevExtreme.Topics.Generator {
         }
 
         public static IServiceCollection GetServiceCollection() {
-            var serviceCollection = new ServiceCollection()
+            return new ServiceCollection()
                     .AddSingleton<IFileSystem, FileSystem>()
                     .AddSingleton((p) => new ModuleChecker(ModuleDir, p.GetService<IFileSystem>()));
-            return serviceCollection;
         }
 
         private static ITypeExporter CreateTypeExporter(string fileName) {

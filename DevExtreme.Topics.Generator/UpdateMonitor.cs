@@ -7,7 +7,7 @@ using DevExtreme.Infrastructure.Diagnostics;
 
 namespace DevExtreme.Topics.Generator {
     public class UpdateMonitor : IUpdateMonitor {
-        private readonly ICollection<string> _ProcessedFiles;
+        private readonly ICollection<string> _processedFiles;
         private readonly string _apiReferenceDir;
 
         struct EmptyDescriptionEntry {
@@ -21,7 +21,7 @@ namespace DevExtreme.Topics.Generator {
         }
 
         public UpdateMonitor(string apiReferenceDir) {
-            _ProcessedFiles = new HashSet<string>();
+            _processedFiles = new HashSet<string>();
             _apiReferenceDir = apiReferenceDir;
         }
 
@@ -51,13 +51,13 @@ namespace DevExtreme.Topics.Generator {
             // shortDescription is required only for non-deprecated widget members; the template
             // placeholder counts as empty.
             if (!member.IsDeprecated && member is WidgetMember) {
-                if (String.IsNullOrEmpty(member.Description) || member.Description.Contains("<!-- Description goes here -->")){
+                if (String.IsNullOrEmpty(member.Description) || member.Description.Contains(FileStructureGenerator.DESCRIPTION_PLACEHOLDER)){
                     badEntries.Add("shortDescription");
                 }
             }
              
             foreach (var attr in actualAttrs) {
-                if(String.IsNullOrEmpty(attr.Value) || attr.Value.Contains("<!-- Description goes here -->")) {
+                if(String.IsNullOrEmpty(attr.Value) || attr.Value.Contains(FileStructureGenerator.DESCRIPTION_PLACEHOLDER)) {
                     badEntries.Add(attr.Name);
                 }
             }
@@ -66,8 +66,8 @@ namespace DevExtreme.Topics.Generator {
 
         public void AddProcessedFile(string fileName) {
             // The set ignores duplicates anyway; the check only skips a redundant Add.
-            if (!_ProcessedFiles.Contains(fileName))
-                _ProcessedFiles.Add(fileName);
+            if (!_processedFiles.Contains(fileName))
+                _processedFiles.Add(fileName);
         }
 
         public void FindUnprocessedFiles(IEnumerable<string> pathsToTopicsWithId) {
@@ -75,7 +75,7 @@ namespace DevExtreme.Topics.Generator {
 
             var unprocessedFiles =
                 pathsToTopicsWithId
-                    .Where(v => !_ProcessedFiles.Contains(v))
+                    .Where(v => !_processedFiles.Contains(v))
                     .Where(v => !(v.ToLowerInvariant().EndsWith("component.md") || v.ToLowerInvariant().EndsWith("render.md")));
 
             foreach (var fileName in unprocessedFiles)

@@ -73,8 +73,8 @@ namespace DevExtreme.Topics.Generator.Export {
             // without a topic file, the placeholder wins the name deduplication. Passing no file
             // system skips this check entirely.
             if (io != null && !io.File.Exists(memberFilePath)) {
-                yield return new ParamInfo("shortDescription", "<!-- Description goes here -->");
-                yield return new ParamInfo("fullDescription", "<!-- Description goes here -->");
+                yield return new ParamInfo("shortDescription", FileStructureGenerator.DESCRIPTION_PLACEHOLDER);
+                yield return new ParamInfo("fullDescription", FileStructureGenerator.DESCRIPTION_PLACEHOLDER);
             }
 
             yield return new ParamInfo(ATTR_ID, member.GetFullName("."));
@@ -192,11 +192,11 @@ namespace DevExtreme.Topics.Generator.Export {
                 }
             }
 
-            var formatedDefaults = new StringBuilder();
+            var formattedDefaults = new StringBuilder();
 
             if (memberDefault is DefaultValue.Scalar s) {
                 if (!string.IsNullOrEmpty(s.Value)) {
-                    formatedDefaults.Append(s.Value);
+                    formattedDefaults.Append(s.Value);
                 }
             }
 
@@ -204,14 +204,14 @@ namespace DevExtreme.Topics.Generator.Export {
                             .GroupBy(e => e.code)
                             .ToArray();
             if (conditionalDefaultsArr.Length > 0) {
-                if (formatedDefaults.Length > 0) {
-                    formatedDefaults.Append(", ");
+                if (formattedDefaults.Length > 0) {
+                    formattedDefaults.Append(", ");
                 }
-                formatedDefaults.Append(string.Join(", ", conditionalDefaultsArr.Select(e => $"{e.Key} ({string.Join(", ", e.Select(v => v.val))})")));
+                formattedDefaults.Append(string.Join(", ", conditionalDefaultsArr.Select(e => $"{e.Key} ({string.Join(", ", e.Select(v => v.val))})")));
             }
 
-            if (formatedDefaults.Length > 0) {
-                return formatedDefaults.ToString();
+            if (formattedDefaults.Length > 0) {
+                return formattedDefaults.ToString();
             } else {
                 return null;
             }

@@ -56,11 +56,11 @@ namespace DevExtreme.Topics.Generator.TopicParsing {
 
             Log.Info("Loading topics");
             var newTopics = new Dictionary<string, TopicFileAdapter>();
-            var topicsFile = _io.Directory.EnumerateFiles(_apiReferenceDir, "*.md", SearchOption.AllDirectories);
+            var topicFiles = _io.Directory.EnumerateFiles(_apiReferenceDir, "*.md", SearchOption.AllDirectories);
             int count = 0, progress = 0;
             var sw = Stopwatch.StartNew();
 
-            foreach (var file in topicsFile) {
+            foreach (var file in topicFiles) {
                 var topicFile = TopicFileAdapter.LoadFile(_io, file);
                 // Markdown files without an id are not topics and are skipped entirely.
                 if(!topicFile.Attributes.ContainsKey("id")) {
@@ -100,7 +100,7 @@ namespace DevExtreme.Topics.Generator.TopicParsing {
                 var isAll = importedTopic.Value.Contains("*");
                 // A loaded topic whose path ends with the import path is preferred; otherwise the
                 // file is read from disk. SingleOrDefault throws when more than one topic matches.
-                var topicAttributes = GetResolvedTopicAttributes(_topics.SingleOrDefault(t => t.Value.FilePath.EndsWith(importedTopic.Key)).Value ?? LoadAttibutesFromFile(importedTopic.Key));
+                var topicAttributes = GetResolvedTopicAttributes(_topics.SingleOrDefault(t => t.Value.FilePath.EndsWith(importedTopic.Key)).Value ?? LoadAttributesFromFile(importedTopic.Key));
 
                 // Named imports fall back to the name plus ".description", throwing when neither
                 // key exists.
@@ -197,7 +197,7 @@ namespace DevExtreme.Topics.Generator.TopicParsing {
             }
         }
 
-        private TopicFileAdapter LoadAttibutesFromFile(string fileName) {
+        private TopicFileAdapter LoadAttributesFromFile(string fileName) {
             fileName = fileName.ToSystemPath();
             // Import paths are resolved from the parent of the API reference directory, not from
             // the importing file.

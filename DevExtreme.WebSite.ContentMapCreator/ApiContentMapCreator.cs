@@ -17,19 +17,19 @@ namespace DevExtreme.WebSite.ContentMapCreator
 
 		protected override IContentMapItem CreateFolderItemWithoutFile(string folder)
 		{
-			var mapitem = base.CreateFolderItemWithoutFile(folder);
+			var mapItem = base.CreateFolderItemWithoutFile(folder);
 			
 			// A folder named "_hidden" with no topic file of its own is hidden, so it and its
 			// subtree are left out of the XML map.
-			if (mapitem.Name == "_hidden")
-				((ApiContentMapItem)mapitem).Visibility = ItemVisibility.Hidden;
+			if (mapItem.Name == "_hidden")
+				((ApiContentMapItem)mapItem).Visibility = ItemVisibility.Hidden;
 
-			return mapitem;
+			return mapItem;
 		}
 
-		protected override void ProcessFile(string fileText, IContentMapItem rawIitem)
+		protected override void ProcessFile(string fileText, IContentMapItem rawItem)
 		{
-			var item = (ApiContentMapItem)rawIitem;
+			var item = (ApiContentMapItem)rawItem;
 			base.ProcessFile(fileText, item);
 
 			var attributes = _topicParser.GetAttributes(fileText);

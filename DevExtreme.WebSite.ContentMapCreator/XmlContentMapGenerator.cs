@@ -77,7 +77,7 @@ namespace DevExtreme.WebSite.ContentMapCreator
         /// Ids are path-like: a child "Button" under parent id "UI" gets id "UI/Button"; top-level
         /// items use their bare name.
         /// </summary>
-        protected virtual System.Xml.Linq.XElement CreateNode(XElement parentNode, IContentMapItem item)
+        protected virtual XElement CreateNode(XElement parentNode, IContentMapItem item)
         {
             var parentId = parentNode.Attribute(attrId)?.Value;
             var id = string.IsNullOrEmpty(parentId) ? item.Name : $"{parentId}/{item.Name}";

@@ -73,20 +73,20 @@ namespace DevExtreme.WebSite.LinksConverter
 
                 // Null means the topic has no content or no link matches. Convert can return null
                 // for an empty site link, and such null entries stay in the array.
-                var parsedAndFiltredLinks = topic.ParseLinks()?.Select(rawLink => rawLink.Convert()).ToArray();
+                var parsedAndFilteredLinks = topic.ParseLinks()?.Select(rawLink => rawLink.Convert()).ToArray();
 
-                if (parsedAndFiltredLinks == null)
+                if (parsedAndFilteredLinks == null)
                 {
                     continue;
                 }
 
-                countLinks.Inc(parsedAndFiltredLinks.Count());
+                countLinks.Inc(parsedAndFilteredLinks.Count());
 
                 // In validation mode links are still converted and reported, but no topic file is
                 // rewritten.
                 if (!validation)
                 {
-                    topic.Save(parsedAndFiltredLinks);
+                    topic.Save(parsedAndFilteredLinks);
                 }
             }
         }

@@ -143,25 +143,25 @@ namespace DevExtreme.WebSite.LinksConverter.ArticleHelper
             return articles;
         }
 
-        private void GetChild(List<Article> listArticles, XElement curentNode, string path)
+        private void GetChild(List<Article> listArticles, XElement currentNode, string path)
         {
             // Builds the sort path from the root, e.g. sort "2" under "/1" gives "/1/2"; a missing
             // sort attribute adds just "/".
-            path = path + "/" + GetAttrByName(curentNode, XML_ATTR_SORT);
-            if (curentNode.HasElements)
+            path = path + "/" + GetAttrByName(currentNode, XML_ATTR_SORT);
+            if (currentNode.HasElements)
             {
-                var listChildNode = curentNode.Elements(XML_ELEMENT_ARTICLE);
+                var listChildNode = currentNode.Elements(XML_ELEMENT_ARTICLE);
                 foreach (var node in listChildNode)
                 {
                     GetChild(listArticles, node, path ?? "");
                 }
             }
-            var id = GetAttrByName(curentNode, XML_ATTR_ID).ToLower();
-            var file = GetAttrByName(curentNode, XML_ATTR_FILE) ?? String.Empty;
+            var id = GetAttrByName(currentNode, XML_ATTR_ID).ToLower();
+            var file = GetAttrByName(currentNode, XML_ATTR_FILE) ?? String.Empty;
             // Children are added before their parent, so the list is in post-order.
             listArticles.Add(new Article(MinifyId(id), file, ArticleType.Howto, path));
 
-            var memberId = GetAttrByName(curentNode, XML_ATTR_MEMBER_ID);
+            var memberId = GetAttrByName(currentNode, XML_ATTR_MEMBER_ID);
             if (!string.IsNullOrEmpty(memberId)) MembersID.Add(memberId);
         }
 

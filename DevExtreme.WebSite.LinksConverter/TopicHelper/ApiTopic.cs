@@ -57,14 +57,13 @@ namespace DevExtreme.WebSite.LinksConverter.TopicHelper
 
                 // With a quoted site part, the target becomes MarkdownLink and the quote becomes
                 // SiteLink. Without one, the target itself is the site link.
-                var link = new Link(_topicPath)
+                return new Link(_topicPath)
                 {
                     Title = title,
                     AbsoluteLink = matchLink.Value,
                     SiteLink = !string.IsNullOrEmpty(siteLink) ? siteLink : markdownLink, // siteLink can be empty
                     MarkdownLink = !string.IsNullOrEmpty(siteLink) ? markdownLink : string.Empty // markdownLink can be empty
                 };
-                return link;
             });
         }
 

@@ -40,16 +40,16 @@ namespace DevExtreme.WebSite.LinksConverter.LinkHelper.Convert
             // anything else prefers Guide.
             switch (directoryArticleTypes.Count())
             {
-                case 1: // Common refference
+                case 1: // Common reference
                     return directoryArticleTypes.First() == ArticleType.ApiReference
                         ? $"/api-reference/{refPath}"
                         : $"/concepts/{refPath}";
 
-                case 2: // Mixed refference
-                    var preferedArticleType = link.Contains(ArticleType.ApiReference.ToString())
+                case 2: // Mixed reference
+                    var preferredArticleType = link.Contains(ArticleType.ApiReference.ToString())
                         ? ArticleType.ApiReference
                         : ArticleType.Howto;
-                    return directoryArticleTypes.Single(type => type == preferedArticleType) == ArticleType.ApiReference
+                    return directoryArticleTypes.Single(type => type == preferredArticleType) == ArticleType.ApiReference
                         ? $"/api-reference/{refPath}"
                         : $"/concepts/{refPath}";
 
@@ -174,18 +174,18 @@ namespace DevExtreme.WebSite.LinksConverter.LinkHelper.Convert
         /// shared by the most articles, or, when counts do not decide, the path of a chosen article
         /// id.
         /// </summary>
-        static string GetCommonPath(IEnumerable<string> articleIds, string preferedWidgetPath)
+        static string GetCommonPath(IEnumerable<string> articleIds, string preferredWidgetPath)
         {
             var countReference = new Dictionary<string, int>();
 
             // The query is deferred, so it runs again in ChooseId.
-            var exitingArticleIds = articleIds.Select(articleId => ArticlesProvider.Instance.GetXmlId(articleId.ToLowerInvariant()))
+            var existingArticleIds = articleIds.Select(articleId => ArticlesProvider.Instance.GetXmlId(articleId.ToLowerInvariant()))
                 .Where(articleId => ArticlesProvider.Instance.Articles.ContainsKey(articleId));
-            foreach(var articleId in exitingArticleIds)
+            foreach(var articleId in existingArticleIds)
             {
                 foreach (string path in ArticlesProvider.Instance.Articles.GetValueOrDefault(articleId).Files.Split(';', StringSplitOptions.RemoveEmptyEntries))
                 {
-                    if (preferedWidgetPath != null && path.StartsWith(preferedWidgetPath))
+                    if (preferredWidgetPath != null && path.StartsWith(preferredWidgetPath))
                     {
                         return path;
                     }
@@ -212,7 +212,7 @@ namespace DevExtreme.WebSite.LinksConverter.LinkHelper.Convert
             // the candidates, the counts do not pick a file.
             if (maxCount == 1 || countReference.Where(o => o.Value == maxCount).Count() >= articleIds.Count())
             {
-                return ArticlesProvider.Instance.GetPathById(ChooseId(exitingArticleIds));
+                return ArticlesProvider.Instance.GetPathById(ChooseId(existingArticleIds));
             }
 
             // Ties are broken by the last entry with the top count, in dictionary enumeration

@@ -38,7 +38,7 @@ namespace DevExtreme.Topics.Validation
 			return Log.Stop();
 		}
 
-		private static IEnumerable<TopicFileAdapter> GetTopic(string path, IFileSystem io)
+		private static IEnumerable<TopicFileAdapter> GetTopics(string path, IFileSystem io)
 		{
 			return io.Directory.GetFiles(path, "*.md", SearchOption.AllDirectories).Select(filePath => TopicFileAdapter.LoadFile(io, filePath));
 		}
@@ -52,8 +52,8 @@ namespace DevExtreme.Topics.Validation
 			// API reference topics are loaded first, then the ones under DocsPath/concepts.
 			// AddRange enumerates the lazy GetTopic query and reads every file.
 			var topics = new List<TopicFileAdapter>();
-			topics.AddRange(GetTopic(programConfig.ApiReferenceDir, io));
-			topics.AddRange(GetTopic(Path.Combine(programConfig.DocsPath, "concepts"), io));
+			topics.AddRange(GetTopics(programConfig.ApiReferenceDir, io));
+			topics.AddRange(GetTopics(Path.Combine(programConfig.DocsPath, "concepts"), io));
 
 			ValidateTopics(programConfig.DocsPath, topics, io);
 		}

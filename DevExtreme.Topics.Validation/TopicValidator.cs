@@ -68,9 +68,9 @@ namespace DevExtreme.Topics.Validation
 				return;
 			}
 
-			var cpdeBlocks = _codeBlockRegex.Matches(content).Cast<Match>().Select(match => match.Value);
+			var codeBlocks = _codeBlockRegex.Matches(content).Cast<Match>().Select(match => match.Value);
 
-			foreach (var block in cpdeBlocks)
+			foreach (var block in codeBlocks)
 			{
 				var matches = _approachBlockRegex.Matches(block);
 
@@ -166,7 +166,7 @@ namespace DevExtreme.Topics.Validation
 			// This lazy query is evaluated twice, once by the loop and once by Any.
 			var attributesWithTag = attributes.Where(topic => _tagsRegex.IsMatch(topic.Value)).Select(topic => topic.Key);
 
-			foreach (var attribute in attributesWithTag.Where(attribute => !attribute.Equals("fullDescription")))
+			foreach (var attribute in attributesWithTag.Where(attribute => !attribute.Equals(TopicAdapterConstants.FULL_DESCRIPTION_KEY)))
 			{
 				err.AppendLine($"Attribute {attribute} contains [tags]. Tags must behave included in fullDescription.");
 			}

@@ -38,7 +38,7 @@ namespace DevExtreme.Topics.ExtraFilesGenerator {
 
             // Throws if no file named DEPRECATED_API_FILE_NAME exists under concepts, since
             // GetApiFile then returns null.
-            _io.File.WriteAllText(apiFile, tableHTML.ToString());
+            _io.File.WriteAllText(apiFile, tableHTML);
         }
 
         XDocument GenerateXml(
@@ -49,10 +49,8 @@ namespace DevExtreme.Topics.ExtraFilesGenerator {
 
             IContentMapItem resourcesContentMapItem = new WebSite.ContentMapCreator.ApiContentMapCreator(io)
                 .CreateContentMap(apiReferenceDir);
-            var xmlContentMapResult = new WebSite.ContentMapCreator.ApiXmlContentMapGenerator(io)
+            return new WebSite.ContentMapCreator.ApiXmlContentMapGenerator(io)
                 .CreateXmlContentMap(resourcesContentMapItem, apiReferenceDir, string.Empty);
-
-            return xmlContentMapResult;
         }
 
         static readonly LogCounter _depPropCounter = Log.CreateCounter("Deprecated property count");

@@ -69,8 +69,8 @@ namespace DevExtreme.Topics.ExtraFilesGenerator {
             var result = new List<TopicFileAdapter>();
             foreach (var topicPath in topics.Keys) {
                 var topicAttrs = topics[topicPath];
-                var topic = GetReactTopicAdapter(topicAttrs, topicPath);
-                result.AddRange(topic);
+                var reactTopics = GetReactTopicAdapter(topicAttrs, topicPath);
+                result.AddRange(reactTopics);
             }
             return result;
         }

@@ -50,7 +50,7 @@ namespace DevExtreme.Topics.Validation
 
 			Log.Info("Load topics");
 			// API reference topics are loaded first, then the ones under DocsPath/concepts.
-			// AddRange enumerates the lazy GetTopic query and reads every file.
+			// AddRange enumerates the lazy GetTopics query and reads every file.
 			var topics = new List<TopicFileAdapter>();
 			topics.AddRange(GetTopics(programConfig.ApiReferenceDir, io));
 			topics.AddRange(GetTopics(Path.Combine(programConfig.DocsPath, "concepts"), io));

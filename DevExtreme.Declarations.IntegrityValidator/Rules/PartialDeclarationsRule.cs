@@ -13,12 +13,12 @@ namespace DevExtreme.Declarations.IntegrityValidator.Rules {
         public PartialDeclarationsRule(SourceProvider sourceProvider) { _sourceProvider = sourceProvider; }
 
         public void Validate(HierarchicalMember member) {
-            // True only when no location path ends with "d.ts"; a null location list also gives
-            // true.
-            var hasNoDeclarationFile = member.SourceLocations?.Any(l => l.FilePath.EndsWith("d.ts")) != true;
+            // True only when some location path ends with "d.ts"; a null location list gives
+            // false.
+            var hasDeclarationFile = member.SourceLocations?.Any(l => l.FilePath.EndsWith("d.ts")) == true;
 
             // A single location, or a null list, is never reported.
-            if (member.SourceLocations?.Count > 1 && !hasNoDeclarationFile) {
+            if (member.SourceLocations?.Count > 1 && hasDeclarationFile) {
                 var builder = new StringBuilder();
                 builder.AppendLine($"Partial declarations are not allowed: {member.GetFullName(".")}\n");
                 builder.AppendLine(_sourceProvider.GetSource(member.SourceLocations));
